@@ -1,0 +1,61 @@
+using System.Diagnostics;
+using System.Globalization;
+using System.Windows.Controls;
+using Microsoft.VisualBasic.CompilerServices;
+
+namespace Melriria.WPF.Controls.Form;
+
+/// <summary>
+/// Passes numbers at or above Value. For example, with Value 10, 10 passes and 9.99 fails.
+/// </summary>
+public class DecimalGreaterThan : ValidationRule
+{
+    private string _Title;
+
+    private decimal _Value;
+
+    public string Title
+    {
+        get
+        {
+            return _Title;
+        }
+        set
+        {
+            _Title = value;
+        }
+    }
+
+    public decimal Value
+    {
+        get
+        {
+            return _Value;
+        }
+        set
+        {
+            _Value = value;
+        }
+    }
+
+    public DecimalGreaterThan()
+    {
+    }
+
+    public DecimalGreaterThan(string title, decimal value)
+    {
+        Title = title;
+        Value = value;
+        // Only this constructor sets ValidatesOnTargetUpdated. The parameterless constructor keeps
+        // the base default.
+        ValidatesOnTargetUpdated = true;
+    }
+
+    [DebuggerStepThrough]
+    public override ValidationResult Validate(object value, CultureInfo cultureInfo)
+    {
+        // A non-numeric entry throws here rather than failing validation.
+        decimal num = Conversions.ToDecimal(value);
+        return new ValidationResult(decimal.Compare(num, Value) >= 0, $"{Title} is less than {Value}");
+    }
+}

@@ -1,0 +1,62 @@
+using System.Diagnostics;
+using System.Globalization;
+using System.Windows.Controls;
+using Microsoft.VisualBasic.CompilerServices;
+
+namespace Melriria.WPF.Controls.Form;
+
+/// <summary>
+/// Passes whole numbers at or below Value. Equal values pass.
+/// </summary>
+public class Int64LessThan : ValidationRule
+{
+    private string _Title;
+
+    private long _Value;
+
+    public string Title
+    {
+        get
+        {
+            return _Title;
+        }
+        set
+        {
+            _Title = value;
+        }
+    }
+
+    public long Value
+    {
+        get
+        {
+            return _Value;
+        }
+        set
+        {
+            _Value = value;
+        }
+    }
+
+    public Int64LessThan()
+    {
+    }
+
+    public Int64LessThan(string title, long value)
+    {
+        Title = title;
+        Value = value;
+        // Only this constructor sets ValidatesOnTargetUpdated. The parameterless constructor keeps
+        // the base default.
+        ValidatesOnTargetUpdated = true;
+    }
+
+    [DebuggerStepThrough]
+    public override ValidationResult Validate(object value, CultureInfo cultureInfo)
+    {
+        // Entries that are non-numeric or outside the long range throw here rather than failing
+        // validation.
+        long num = Conversions.ToLong(value);
+        return new ValidationResult(num <= Value, $"{Title} is greater than {Value}");
+    }
+}

@@ -1,0 +1,5 @@
+namespace Melriria.WPF.Controls.Form {
+    
+    
+    public delegate global::System.Windows.UIElement MakeButton(ItemForm obj);
+}

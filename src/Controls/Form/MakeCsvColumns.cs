@@ -1,0 +1,135 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Runtime.CompilerServices;
+
+using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
+
+namespace Melriria.WPF.Controls.Form;
+
+/// <summary>
+/// Builds form fields only for the columns named in FieldList, in list order, each entry optionally
+/// renamed as "field=column".
+/// </summary>
+public class MakeCsvColumns : IMakeColumns, IMapColumns
+{
+  private Dictionary<Type, CreateControl> _columnMapper;
+
+  private Dictionary<string, CreateControl> _columnMapperExceptions;
+
+  public Dictionary<Type, CreateControl> ColumnMapper => _columnMapper;
+
+  public Dictionary<string, CreateControl> ColumnMapperExceptions => _columnMapperExceptions;
+
+  public string FieldList { get; set; }
+
+  public MakeCsvColumns()
+  {
+    _columnMapper = new Dictionary<Type, CreateControl>();
+    // Overrides are keyed by column name and matched ignoring case, so "price" and "Price" hit the
+    // same entry.
+    _columnMapperExceptions = new Dictionary<string, CreateControl>(StringComparer.CurrentCultureIgnoreCase);
+    FieldList = string.Empty;
+    // Each default factory is read from mGlobal.Defaults once, here; changing those defaults later
+    // does not affect an instance already built.
+    _columnMapper.Add(typeof(System.Windows.Media.Color), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Color"]);
+    _columnMapper.Add(typeof(System.Windows.CornerRadius), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.CornerRadius"]);
+    _columnMapper.Add(typeof(System.Windows.GridLength), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.GridLength"]);
+    _columnMapper.Add(typeof(System.Windows.HorizontalAlignment), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.HorizontalAlignment"]);
+    _columnMapper.Add(typeof(System.Windows.Media.Brush), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Brush"]);
+    _columnMapper.Add(typeof(System.Windows.FrameworkElement), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.StringTitle"]);
+    _columnMapper.Add(typeof(System.Windows.Thickness), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Thickness"]);
+    _columnMapper.Add(typeof(int), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Integer"]);
+    _columnMapper.Add(typeof(long), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Long"]);
+    _columnMapper.Add(typeof(float), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Single"]);
+    _columnMapper.Add(typeof(double), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Double"]);
+    _columnMapper.Add(typeof(decimal), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Decimal"]);
+    _columnMapper.Add(typeof(DateTime), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Date"]);
+    _columnMapper.Add(typeof(bool), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Boolean"]);
+    _columnMapper.Add(typeof(string), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.String"]);
+    _columnMapper.Add(typeof(byte), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Byte"]);
+    _columnMapper.Add(typeof(ushort), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.UShort"]);
+    _columnMapper.Add(typeof(uint), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.UInteger"]);
+    _columnMapper.Add(typeof(ulong), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.ULong"]);
+    // Nullable types are separate keys: int? does not fall back to the int entry, so both must be
+    // registered.
+    _columnMapper.Add(typeof(int?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Integer?"]);
+    _columnMapper.Add(typeof(long?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Long?"]);
+    _columnMapper.Add(typeof(float?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Single?"]);
+    _columnMapper.Add(typeof(double?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Double?"]);
+    _columnMapper.Add(typeof(decimal?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Decimal?"]);
+    _columnMapper.Add(typeof(DateTime?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Date?"]);
+    _columnMapper.Add(typeof(bool?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Boolean?"]);
+    _columnMapper.Add(typeof(byte?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.Byte?"]);
+    _columnMapper.Add(typeof(ushort?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.UShort?"]);
+    _columnMapper.Add(typeof(uint?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.UInteger?"]);
+    _columnMapper.Add(typeof(ulong?), (CreateControl)mGlobal.Defaults["Form.CsvMakeColumns.ULong?"]);
+  }
+
+  /// <summary>
+  /// Appends to columns without clearing it, so calling Create twice on the same collection adds
+  /// the fields again.
+  /// </summary>
+  public void Create(ItemForm @base, ObservableCollection<BaseColumnFactory> columns)
+  {
+    object data_type_part0 = @base.DataContext;
+    string data_type_part1 = FieldList;
+    // An empty FieldList splits into one empty token, which the empty-name check below skips, so
+    // no columns are added.
+    string[] data_type_part2 = Strings.Split(data_type_part1, ",", -1, CompareMethod.Binary);
+    // Case-insensitive set, so list entries match column names regardless of case.
+    HashSet<string> data_type_part3_list = new HashSet<string>(StringComparer.CurrentCultureIgnoreCase);
+    foreach (string item in @base.ColumnNames)
+    {
+      string col_name_normalize = item;
+      data_type_part3_list.Add(col_name_normalize);
+    }
+    string[] flist_token = data_type_part2;
+    int flist_ndx = 0;
+    while (flist_ndx < flist_token.Length)
+    {
+      string fname_raw = Strings.Trim(flist_token[flist_ndx]);
+      string fn = fname_raw;
+      string n = fname_raw;
+      // "Qty=Quantity" gives fn "Qty" and n "Quantity"; only the first two parts are used, so
+      // "a=b=c" maps a to b.
+      string[] array = Strings.Split(fname_raw, "=", -1, CompareMethod.Binary);
+      if (array.Length > 1)
+      {
+        fn = Strings.Trim(array[0]);
+        n = Strings.Trim(array[1]);
+      }
+      // Square brackets are stripped from the column name only, so "[Unit Price]" matches column
+      // "Unit Price" while fn keeps what was written.
+      if (Strings.InStr(n, "[", CompareMethod.Binary) > 0 || Strings.InStr(n, "]", CompareMethod.Binary) > 0)
+      {
+        n = Strings.Replace(Strings.Replace(n, "[", string.Empty), "]", string.Empty);
+      }
+      // Unknown or blank names are skipped silently; a name listed twice yields two fields.
+      if (Operators.CompareString(n, string.Empty, false) != 0 && data_type_part3_list.Contains(n))
+      {
+        // The type is looked up by the column name n, never by fn.
+        object data_type_part4 = @base.get_Type(n);
+        // A per-column override wins over the type mapping.
+        if (_columnMapperExceptions.ContainsKey(n))
+        {
+          columns.Add((BaseColumnFactory)(object)_columnMapperExceptions[n](data_type_part0, fn, n));
+        }
+        else if (_columnMapper.ContainsKey((Type)data_type_part4))
+        {
+          // Unlike MakeSimpleColumns there is no null check here; the Type cast and lookup expect
+          // get_Type to return a type for every listed column.
+          columns.Add((BaseColumnFactory)(object)_columnMapper[(Type)data_type_part4](data_type_part0, fn, n));
+        }
+        else
+        {
+          // Types with no mapping are edited as plain strings.
+          columns.Add((BaseColumnFactory)(object)_columnMapper[typeof(string)](data_type_part0, fn, n));
+        }
+      }
+      // Checked, so the index can never wrap around silently.
+      checked { flist_ndx++; }
+    }
+  }
+}
