@@ -17,6 +17,7 @@ namespace Melriria.WPF.Controls
     {
         IEnumerable<string> Keys { get; }
         bool Contains(string key);
+        object this[string key] { get; set; }
     }
 
     public interface IMakeButton

@@ -159,7 +159,7 @@ namespace Melriria.WPF.Controls
                             }
                             else if (enumerator.Current is Data.List.Row)
                             {
-                                _getValue = new Func<Data.List.Row, string, string>((Data.List.Row obj, string fieldName) => { return Conversions.ToString("" + obj.CurrentValue(fieldName)); });
+                                _getValue = new Func<Data.List.Row, string, string>((Data.List.Row obj, string fieldName) => { return Conversions.ToString("" + obj.get_CurrentValue(fieldName)); });
                             }
                             else if (enumerator.Current is ExpandoObject)
                             {

@@ -80,7 +80,7 @@ namespace Melriria.WPF.Controls
 		/// space goes before each upper case letter that follows a lower case one, and underscores
 		/// become spaces.
 		/// </summary>
-		public static string CamelToName(string value)
+		public static string CamelToName(this string value)
 		{
 			var underscore = new List<char>();
 			underscore.AddRange(value.ToCharArray());
@@ -115,7 +115,7 @@ namespace Melriria.WPF.Controls
 		/// <summary>
 		/// Attribute names match ignoring case; a missing attribute returns an empty string.
 		/// </summary>
-		public static string GetAtr(XmlElement root, string attributeName)
+		public static string GetAtr(this XmlElement root, string attributeName)
 		{
 			object temp = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<object>(root.Attributes), a => Microsoft.VisualBasic.CompilerServices.Operators.ConditionalCompareObjectEqual(Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(a, null, "Name", new object[] { }, null, null, null), null, "ToLower", new object[] { }, null, null, null), attributeName.ToLower(), false)), a => a));
 			if (temp == null)
@@ -127,7 +127,7 @@ namespace Melriria.WPF.Controls
 		/// <summary>
 		/// A missing attribute returns NaN; a value that is not a number makes Convert throw.
 		/// </summary>
-		public static double GetNAtr(XmlElement root, string attributeName)
+		public static double GetNAtr(this XmlElement root, string attributeName)
 		{
 			object temp = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<object>(root.Attributes), a => Microsoft.VisualBasic.CompilerServices.Operators.ConditionalCompareObjectEqual(Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(a, null, "Name", new object[] { }, null, null, null), null, "ToLower", new object[] { }, null, null, null), attributeName.ToLower(), false)), a => a));
 			if (temp == null)
@@ -140,7 +140,7 @@ namespace Melriria.WPF.Controls
 		/// A missing attribute returns false; only text Convert.ToBoolean accepts, such as "true"
 		/// or "False", passes, other text throws.
 		/// </summary>
-		public static bool GetBAtr(XmlElement root, string attributeName)
+		public static bool GetBAtr(this XmlElement root, string attributeName)
 		{
 			object temp = System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(System.Linq.Enumerable.Cast<object>(root.Attributes), a => Microsoft.VisualBasic.CompilerServices.Operators.ConditionalCompareObjectEqual(Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(a, null, "Name", new object[] { }, null, null, null), null, "ToLower", new object[] { }, null, null, null), attributeName.ToLower(), false)), a => a));
 			if (temp == null)

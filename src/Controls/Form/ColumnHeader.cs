@@ -38,6 +38,7 @@ public interface IManageColumns
   /// The type is looked up per column name rather than exposed as a property.
   /// </summary>
   Type get_Type(string columnName);
+  object? this[string columnName] { get; set; }
   List<string> ColumnNames { get; }
 }
 

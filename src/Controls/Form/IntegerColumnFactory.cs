@@ -89,20 +89,20 @@ namespace Melriria.WPF.Controls.Form
         /// </summary>
         public IntegerColumnFactory()
         {
-            StyleName = Conversions.ToString(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.StyleName"]);
-            Height = Conversions.ToDouble(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.Height"]);
-            Width = Conversions.ToDouble(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.Width"]);
-            SuppressHeading = Conversions.ToBoolean(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.SuppressHeading"]);
-            Stretch = Conversions.ToBoolean(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.Stretch"]);
-            IsRequired = Conversions.ToBoolean(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.IsRequired"]);
-            IsReadonly = Conversions.ToBoolean(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.IsReadonly"]);
-            MaxLength = Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.MaxLength"]);
+            StyleName = Conversions.ToString(mGlobal.Defaults["Form.Column.Integer.StyleName"]);
+            Height = Conversions.ToDouble(mGlobal.Defaults["Form.Column.Integer.Height"]);
+            Width = Conversions.ToDouble(mGlobal.Defaults["Form.Column.Integer.Width"]);
+            SuppressHeading = Conversions.ToBoolean(mGlobal.Defaults["Form.Column.Integer.SuppressHeading"]);
+            Stretch = Conversions.ToBoolean(mGlobal.Defaults["Form.Column.Integer.Stretch"]);
+            IsRequired = Conversions.ToBoolean(mGlobal.Defaults["Form.Column.Integer.IsRequired"]);
+            IsReadonly = Conversions.ToBoolean(mGlobal.Defaults["Form.Column.Integer.IsReadonly"]);
+            MaxLength = Conversions.ToInteger(mGlobal.Defaults["Form.Column.Integer.MaxLength"]);
             // The stored integer is cast to TextAlignment without a range check, so a number
             // outside the enum passes through unchanged.
-            TextAlignment = (TextAlignment)Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.TextAlignment"]);
-            Format = Conversions.ToString(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.Format"]);
-            MinValue = Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.MinValue"]);
-            MaxValue = Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.Integer.MaxValue"]);
+            TextAlignment = (TextAlignment)Conversions.ToInteger(mGlobal.Defaults["Form.Column.Integer.TextAlignment"]);
+            Format = Conversions.ToString(mGlobal.Defaults["Form.Column.Integer.Format"]);
+            MinValue = Conversions.ToInteger(mGlobal.Defaults["Form.Column.Integer.MinValue"]);
+            MaxValue = Conversions.ToInteger(mGlobal.Defaults["Form.Column.Integer.MaxValue"]);
         }
 
         public override FrameworkElement CreateControl(ItemForm form)

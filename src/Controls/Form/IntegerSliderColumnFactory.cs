@@ -101,20 +101,20 @@ namespace Melriria.WPF.Controls.Form
 
         public IntegerSliderColumnFactory()
         {
-            StyleName = Conversions.ToString(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.StyleName"]);
-            Height = Conversions.ToDouble(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.Height"]);
-            Width = Conversions.ToDouble(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.Width"]);
-            SuppressHeading = Conversions.ToBoolean(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.SuppressHeading"]);
-            Stretch = Conversions.ToBoolean(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.Stretch"]);
-            IsRequired = Conversions.ToBoolean(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.IsRequired"]);
-            IsReadonly = Conversions.ToBoolean(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.IsReadonly"]);
-            MinValue = Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.MinValue"]);
-            MaxValue = Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.MaxValue"]);
-            LargeChange = Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.LargeChange"]);
-            SmallChange = Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.SmallChange"]);
-            TickFrequency = Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.TickFrequency"]);
+            StyleName = Conversions.ToString(mGlobal.Defaults["Form.Column.IntegerSlider.StyleName"]);
+            Height = Conversions.ToDouble(mGlobal.Defaults["Form.Column.IntegerSlider.Height"]);
+            Width = Conversions.ToDouble(mGlobal.Defaults["Form.Column.IntegerSlider.Width"]);
+            SuppressHeading = Conversions.ToBoolean(mGlobal.Defaults["Form.Column.IntegerSlider.SuppressHeading"]);
+            Stretch = Conversions.ToBoolean(mGlobal.Defaults["Form.Column.IntegerSlider.Stretch"]);
+            IsRequired = Conversions.ToBoolean(mGlobal.Defaults["Form.Column.IntegerSlider.IsRequired"]);
+            IsReadonly = Conversions.ToBoolean(mGlobal.Defaults["Form.Column.IntegerSlider.IsReadonly"]);
+            MinValue = Conversions.ToInteger(mGlobal.Defaults["Form.Column.IntegerSlider.MinValue"]);
+            MaxValue = Conversions.ToInteger(mGlobal.Defaults["Form.Column.IntegerSlider.MaxValue"]);
+            LargeChange = Conversions.ToInteger(mGlobal.Defaults["Form.Column.IntegerSlider.LargeChange"]);
+            SmallChange = Conversions.ToInteger(mGlobal.Defaults["Form.Column.IntegerSlider.SmallChange"]);
+            TickFrequency = Conversions.ToInteger(mGlobal.Defaults["Form.Column.IntegerSlider.TickFrequency"]);
             // The stored integer is cast to TickBarPlacement without a range check.
-            TickPlacement = (TickBarPlacement)Conversions.ToInteger(Melriria.Environment.Configuration.Defaults["Form.Column.IntegerSlider.TickPlacement"]);
+            TickPlacement = (TickBarPlacement)Conversions.ToInteger(mGlobal.Defaults["Form.Column.IntegerSlider.TickPlacement"]);
 
         }
 
@@ -155,7 +155,7 @@ namespace Melriria.WPF.Controls.Form
             slider.Maximum = (double)this.MaxValue;
             slider.LargeChange = (double)this.LargeChange;
             slider.SmallChange = (double)this.SmallChange;
-            slider.TickPlacement = this.TickPlacement;
+            slider.TickPlacement = (TickPlacement)this.TickPlacement;
             slider.TickFrequency = (double) this.TickFrequency;
             binding.Mode = BindingMode.TwoWay;
             binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;

@@ -296,10 +296,10 @@ namespace Melriria.WPF.Controls.Form
       }
     }
 
-    public object Type(string columnName)
+    public object get_Type(string columnName)
     {
       // With no data context, every column reports string as its type.
-      return ColumnManager is null ? typeof(string) : ColumnManager.Type(columnName);
+      return ColumnManager is null ? typeof(string) : ColumnManager.get_Type(columnName);
     }
 
     public ObservableCollection<BaseColumnFactory> Columns

@@ -98,6 +98,6 @@ namespace Melriria.WPF.Controls.Form
 		/// <summary>
 		/// Unlike the indexer, this throws when there is no context.
 		/// </summary>
-		public Type Type(string columnName) => _dataContext.GetType().GetProperty(columnName).PropertyType;
+		public Type get_Type(string columnName) => _dataContext.GetType().GetProperty(columnName).PropertyType;
 	}
 }

@@ -7,6 +7,7 @@ namespace Melriria.WPF.Controls.Form
 	public partial class ManageDataListRowColumns : IManageColumns
 	{
 		private List<string> _columnNames;
+		private Row _dataContext;
 		public ManageDataListRowColumns()
 		{
 			List<string> list = new List<string>();
@@ -52,15 +53,15 @@ namespace Melriria.WPF.Controls.Form
 		{
 			// Reads and writes go to the row's current values; without a row they read null and
 			// are ignored.
-			get =>(_dataContext == null ? null : _dataContext.CurrentValue[columName]);
+			get =>(_dataContext == null ? null : _dataContext.get_CurrentValue(columName));
 
 			set
 			{ if ((_dataContext != null))
 					{
-						_dataContext.CurrentValue[columName] = value;
+						_dataContext.set_CurrentValue(columName, value);
 					} }
 		}
 
-		public Type Type(string columnName) => _dataContext.OwnerList.Columns[columnName].Type;
+		public Type get_Type(string columnName) => _dataContext.OwnerList.Columns.get_Item(columnName).Type;
 	}
 }

@@ -84,7 +84,7 @@ namespace Melriria.WPF.Controls.Form
         /// <summary>
         /// Throws if no row is assigned or the column name is unknown.
         /// </summary>
-        public Type Type(string columnName)
+        public Type get_Type(string columnName)
         {
             return _dataContext.Table.Columns[columnName].DataType;
         }

@@ -82,7 +82,7 @@ namespace Melriria.WPF.Controls.Form
         /// The type is inferred from the current value. A missing or null value reports string, for
         /// example a null "Age" entry is edited as text. Requires a dictionary to be assigned.
         /// </summary>
-        public Type Type(string columnName)
+        public Type get_Type(string columnName)
         {
             
             if (_dataContext.Contains(columnName)&& _dataContext[columnName] is not null)

@@ -80,7 +80,7 @@ namespace Melriria.WPF.Controls.Form
         /// <summary>
         /// The type comes from the current value, and a null value reports string.
         /// </summary>
-        public Type Type(string columnName)
+        public Type get_Type(string columnName)
         {
             var osr = mSupport.GetDynamicMember(_dataContext, columnName);
             if (osr is not null)

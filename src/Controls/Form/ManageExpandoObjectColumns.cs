@@ -84,7 +84,7 @@ namespace Melriria.WPF.Controls.Form
         /// <summary>
         /// A missing or null value reports string. Requires an object to be assigned.
         /// </summary>
-        public Type Type(string columnName)
+        public Type get_Type(string columnName)
         {
             if (_dict.ContainsKey(columnName) && _dict[columnName] is not null)
             {

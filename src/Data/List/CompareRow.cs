@@ -35,8 +35,8 @@ namespace Melriria.WPF.Data.List
 			for (int i = 0, loopTo = _sort.Count() - 1; i <= loopTo; i++)
 			{
 				// Values must implement IComparable; a null first value throws on CompareTo.
-				var val1 = (System.IComparable)a.CurrentValue(_index[i]);
-				var val2 = (System.IComparable)b.CurrentValue(_index[i]);
+				var val1 = (System.IComparable)a.get_CurrentValue(_index[i]);
+				var val2 = (System.IComparable)b.get_CurrentValue(_index[i]);
 
 				int flag = val1.CompareTo(val2);
 				if (flag != 0)

@@ -47,7 +47,7 @@ namespace Melriria.WPF.Data.List {
 			// we should populate all columns w/ the DefaultValue
 			// from the containing list
             for (var i = 0; i <= cnt - 1; i += 1) {
-                _values[i] = _parent.Columns[i].DefaultValue();
+                _values[i] = _parent.Columns.get_Item(i).DefaultValue();
             }
             IsNew = true;
 		}
@@ -77,7 +77,7 @@ namespace Melriria.WPF.Data.List {
 			//  initialize the remaining values w/ the value of DefaultValue
             valCnt += 1;
             for (var i = valCnt; i <= colCnt - 1; i += 1) {
-                _values[i] = _parent.Columns[i].DefaultValue();
+                _values[i] = _parent.Columns.get_Item(i).DefaultValue();
             }
 
         }
@@ -108,7 +108,7 @@ namespace Melriria.WPF.Data.List {
 			// finally if the row's length if we don't have enough, 
 			// use the column's DefaultValue
             for (var i = valCnt + 1; i <= colCnt - 1; i += 1) {
-                _values[i] = _parent.Columns[i].DefaultValue();
+                _values[i] = _parent.Columns.get_Item(i).DefaultValue();
             }
         }
 
@@ -265,7 +265,7 @@ namespace Melriria.WPF.Data.List {
 				if (changed) {
 					PropertyChangedEventHandler evt = PropertyChangedEvent;
 					if (evt != null) {
-						evt(this,new PropertyChangedEventArgs(_parent.Columns[index].Name));
+						evt(this,new PropertyChangedEventArgs(_parent.Columns.get_Item(index).Name));
 					}
 				}
             }
@@ -352,7 +352,7 @@ namespace Melriria.WPF.Data.List {
                 _values[i] = _original[i];
                 PropertyChangedEventHandler evt = PropertyChangedEvent;
                 if (evt != null) {
-                    evt(this, new PropertyChangedEventArgs(_parent.Columns[i].Name));
+                    evt(this, new PropertyChangedEventArgs(_parent.Columns.get_Item(i).Name));
                 }
             }
 

@@ -11,6 +11,8 @@ using Microsoft.VisualBasic.CompilerServices;
 
 namespace Melriria.WPF.Data.List
 {
+    public delegate bool IncludeRow(Row row);
+
     public partial class RowCollection : IHandleChange, IList
     {
         public RowCollection(DataList parent)
@@ -51,6 +53,7 @@ namespace Melriria.WPF.Data.List
         private object _sync;
 
         private List<object> _rows;
+        private ObservableCollection<Row> _filtered;
         private List<int> _filteredIndex;
         private System.Windows.Data.ListCollectionView view;
         private DataList _parent;
@@ -386,7 +389,7 @@ namespace Melriria.WPF.Data.List
                     throw (new IndexOutOfRangeException(string.Format("row({0}) >= count({1})", row, _filtered.Count)));
                 }
 
-                return _filtered[row][index];
+                return _filtered[row].get_CurrentValue(index);
             }
 
             set
@@ -400,7 +403,7 @@ namespace Melriria.WPF.Data.List
                     throw (new IndexOutOfRangeException(string.Format("row({0}) >= count({1})", row, _filtered.Count)));
                 }
 
-                _filtered[row][index] = value;
+                _filtered[row].set_CurrentValue(index, value);
             }
         }
 
@@ -417,7 +420,7 @@ namespace Melriria.WPF.Data.List
                     throw (new IndexOutOfRangeException(string.Format("row({0}) >= count({1})", row, _filtered.Count)));
                 }
 
-                return _filtered[row][columnName];
+                return _filtered[row].get_CurrentValue(columnName);
             }
 
             set
@@ -431,7 +434,7 @@ namespace Melriria.WPF.Data.List
                     throw (new IndexOutOfRangeException(string.Format("row({0}) >= count({1})", row, _filtered.Count)));
                 }
 
-                _filtered[row][columnName] = value;
+                _filtered[row].set_CurrentValue(columnName, value);
             }
         }
 

@@ -342,7 +342,7 @@ namespace Melriria.WPF.Data.Sql
 				}
 				while (sqlDataReader.Read())
 				{
-					dataList.Rows.NewRow(sqlDataReader, true, false);
+					dataList.Rows.NewRow((IDataReader)sqlDataReader, true, false);
 				}
 				return dataList;
 			}
