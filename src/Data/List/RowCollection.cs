@@ -189,6 +189,7 @@ namespace Melriria.WPF.Data.List
             _filtered.Clear();
             _filteredIndex.Clear();
             _dirty.Clear();
+            _added.Clear();
 
             for (int i = 0; i <= _rows.Count - 1; i++)
             {
@@ -308,7 +309,7 @@ namespace Melriria.WPF.Data.List
         public void Add(Row row)
         {
             // Only rows created for this list are accepted. A row from another list throws.
-            if (!ReferenceEquals(row.OwnerList, this))
+            if (!ReferenceEquals(row.OwnerList, _parent))
                 throw new InvalidCastException("row does not belong to list");
 
             _rows.Add(row);
