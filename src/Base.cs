@@ -117,7 +117,7 @@ namespace Melriria.WPF
             public void Add(string name, object content, CommandValues.CommandAction action)
             {
                 CommandValues a = new CommandValues() { Name = name, Content = content, Action = action };
-                Button button = new Button() { Width = _commandWidth, Height = _commandHeight, Content = content, IsTabStop = false, BorderThickness = _borderThickness, Padding = new Thickness(1), Tag = a };
+                Button button = new Button() { Width = _commandWidth, Height = _commandHeight, Content = content, IsTabStop = false, BorderThickness = _borderThickness, Padding = new Thickness(1), Margin = _commandSpacing, Tag = a };
                 button.Click += button_Click;
                 Children.Add(button);
                 _actions.Add(button, a);

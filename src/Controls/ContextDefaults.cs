@@ -17,6 +17,7 @@ public class ContextDefaults : IDisposable, IDefaults
     public ContextDefaults()
     {
         _item = new MemoryDefaults();
+        _item._item.Clear();
         _save = mGlobal.Defaults;
         mGlobal.Defaults = this;
     }

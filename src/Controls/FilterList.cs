@@ -14,12 +14,12 @@ namespace Melriria.WPF.Controls
     {
 
         // delegate for selected event
-        private delegate void SelectedEventHandler(object sender, object item);
+        public delegate void SelectedEventHandler(object sender, object item);
         // event raised when an item is selected base on the select mode
         private SelectedEventHandler SelectedEvent;
 
         // occurs when an item is seletecd
-        private event SelectedEventHandler Selected
+        public event SelectedEventHandler Selected
         {
             // Retries Delegate.Combine until CompareExchange finds the field unchanged since it
             // was read, so two handlers added at the same time cannot overwrite each other.

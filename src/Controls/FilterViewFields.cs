@@ -31,9 +31,7 @@ namespace Melriria.WPF.Controls
             _getValue = null;
             _filterText = string.Empty;
             _filterTextValues = new List<string>();
-            // Assigning the field here skips the MatchMode setter, so Filter stays null until
-            // MatchMode is assigned.
-            _matchMode = FilterViewFieldMode.AndSegments;
+            MatchMode = FilterViewFieldMode.AndSegments;
             Fields = null;
         }
         public IEnumerable<string> Fields
@@ -144,7 +142,7 @@ namespace Melriria.WPF.Controls
                                 // the whole string.
                                 _getValue = new Func<string, string, string>((string obj, string fieldName) => { return obj; });
                             }
-                            else if (enumerator.Current is DataRowView || View.CurrentItem is DataRow)
+                            else if (enumerator.Current is DataRowView || enumerator.Current is DataRow)
                             {
                                 _getValue = new Func<object, string, string>((object obj, string fieldName) => {
                                     if (obj is DataRowView)

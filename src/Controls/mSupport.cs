@@ -94,13 +94,13 @@ namespace Melriria.WPF.Controls
 			{
 				// Digits and spaces equal both their upper and lower forms, so "a1" also gets a
 				// space before the "1".
-				if (underscore[i] == char.ToUpper(underscore[i]) & underscore[i - 1] == char.ToLower(underscore[i - 1]))
-				{
-					underscore.Insert(i, ' ');
-				}
 				if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(underscore[i]), "_", false) == 0)
 				{
 					underscore[i] = ' ';
+				}
+				else if (underscore[i] == char.ToUpper(underscore[i]) & underscore[i - 1] == char.ToLower(underscore[i - 1]))
+				{
+					underscore.Insert(i, ' ');
 				}
 			}
 
