@@ -525,6 +525,17 @@ namespace Melriria.WPF.Controls
 			_item.Add("Form.Column.GroupBox.Title", String.Empty);
 			_item.Add("Form.Column.GroupBox.Thickness", new Thickness(1.0));
 			_item.Add("Form.Column.GroupBox.BorderBrush", "ItemBorder");
+			_item.Add("Form.Column.GroupBox.Padding", new Thickness(8.0));
+			_item.Add("Form.Column.GroupBox.Margin", new Thickness(0.0, 0.0, 0.0, 4.0));
+
+			// Button
+			_item.Add("Form.Column.Button.StyleName", String.Empty);
+			_item.Add("Form.Column.Button.Height", double.NaN);
+			_item.Add("Form.Column.Button.Width", 80);
+			_item.Add("Form.Column.Button.SuppressHeading", false);
+			_item.Add("Form.Column.Button.Stretch", false);
+			_item.Add("Form.Column.Button.IsRequired", false);
+			_item.Add("Form.Column.Button.IsReadonly", false);
 
 			// Heading
 			_item.Add("Form.Column.Heading.StyleName", "Heading2");
@@ -565,6 +576,9 @@ namespace Melriria.WPF.Controls
 			_item.Add("Form.Column.IntegerSlider.MaxValue", int.MaxValue);
 			_item.Add("Form.Column.IntegerSlider.MinValue", int.MinValue);
 			_item.Add("Form.Column.IntegerSlider.LargeChange", 10);
+			_item.Add("Form.Column.IntegerSlider.SmallChange", 1);
+			_item.Add("Form.Column.IntegerSlider.TickFrequency", 1);
+			_item.Add("Form.Column.IntegerSlider.TickPlacement", System.Windows.Controls.Primitives.TickPlacement.None);
 
 			// Long
 			_item.Add("Form.Column.Long.StyleName", String.Empty);

@@ -1,3 +1,4 @@
+using Microsoft.VisualBasic.CompilerServices;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;
@@ -24,7 +25,7 @@ public class ComboBoxColumnFactory : BaseColumnFactory
     {
         StyleName = mGlobal.Defaults["Form.Column.ComboBox.StyleName"].ToString();
         Height = (double)mGlobal.Defaults["Form.Column.ComboBox.Height"];
-        Width = (double)mGlobal.Defaults["Form.Column.ComboBox.Width"];
+        Width = Conversions.ToDouble(mGlobal.Defaults["Form.Column.ComboBox.Width"]);
         SuppressHeading = (bool)mGlobal.Defaults["Form.Column.ComboBox.SuppressHeading"];
         Stretch = (bool)mGlobal.Defaults["Form.Column.ComboBox.Stretch"];
         IsRequired = (bool)mGlobal.Defaults["Form.Column.ComboBox.IsRequired"];

@@ -1,4 +1,5 @@
 using System;
+using Microsoft.VisualBasic.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -23,7 +24,7 @@ public class DateColumnFactory : BaseColumnFactory
     {
         StyleName = mGlobal.Defaults["Form.Column.Date.StyleName"].ToString();
         Height = (double)mGlobal.Defaults["Form.Column.Date.Height"];
-        Width = (double)mGlobal.Defaults["Form.Column.Date.Width"];
+        Width = Conversions.ToDouble(mGlobal.Defaults["Form.Column.Date.Width"]);
         SuppressHeading = (bool)mGlobal.Defaults["Form.Column.Date.SuppressHeading"];
         Stretch = (bool)mGlobal.Defaults["Form.Column.Date.Stretch"];
         IsRequired = (bool)mGlobal.Defaults["Form.Column.Date.IsRequired"];

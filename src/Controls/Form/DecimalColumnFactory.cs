@@ -1,3 +1,4 @@
+using Microsoft.VisualBasic.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -25,7 +26,7 @@ public class DecimalColumnFactory : BaseColumnFactory
     {
         StyleName = mGlobal.Defaults["Form.Column.Decimal.StyleName"].ToString();
         Height = (double)mGlobal.Defaults["Form.Column.Decimal.Height"];
-        Width = (double)mGlobal.Defaults["Form.Column.Decimal.Width"];
+        Width = Conversions.ToDouble(mGlobal.Defaults["Form.Column.Decimal.Width"]);
         SuppressHeading = (bool)mGlobal.Defaults["Form.Column.Decimal.SuppressHeading"];
         Stretch = (bool)mGlobal.Defaults["Form.Column.Decimal.Stretch"];
         IsRequired = (bool)mGlobal.Defaults["Form.Column.Decimal.IsRequired"];

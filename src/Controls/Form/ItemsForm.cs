@@ -221,6 +221,7 @@ namespace Melriria.WPF.Controls.Form
       var result = ManageItems.Add();
       if (result is not null)
       {
+        RefreshView();
         MoveLast();
       }
 
@@ -233,6 +234,7 @@ namespace Melriria.WPF.Controls.Form
       // Deleting the last item leaves the saved position past the end; the IsCurrentAfterLast
       // check then moves to the new last item.
       ManageItems.Delete(View.CurrentPosition);
+      RefreshView();
       if (View.IsEmpty)
       {
         DataContext = null;
@@ -244,6 +246,17 @@ namespace Melriria.WPF.Controls.Form
         if (View.IsCurrentAfterLast)
           View.MoveCurrentToLast();
       }
+    }
+
+    /// <summary>
+    /// A manager may replace its collection on Add or Delete, so the view is taken again and the
+    /// CurrentChanged handler moved to it.
+    /// </summary>
+    private void RefreshView()
+    {
+      _view.CurrentChanged -= view_CurrentChanged;
+      _view = ManageItems.View();
+      _view.CurrentChanged += view_CurrentChanged;
     }
 
     private new object DataContext

@@ -56,16 +56,16 @@ namespace Melriria.WPF.Controls.Form
             {
                 return null;
             }
-            CreateNewItem newitem = NewItem;
+            object newitem = NewItem;
             if (newitem is not null && newitem.GetType().GetMethod("Invoke") is not null)
             {
-                newitem = (CreateNewItem)newitem.Invoke();
+                newitem = NewItem.Invoke();
             }
             // Without a factory result, an instance of the array's element type is created. This
             // requires a parameterless constructor.
             if (newitem == null)
             {
-                newitem = (CreateNewItem)Activator.CreateInstance(Items.GetType().GetElementType());
+                newitem = Activator.CreateInstance(Items.GetType().GetElementType());
             }
             var array = (Array)Items;
             // The array grows by one, for example 3 items become 4 with the new item last. The

@@ -54,10 +54,10 @@ namespace Melriria.WPF.Controls.Form
             }
             // The NewItem factory is required. Unlike the array adapter, there is no default
             // construction.
-            CreateNewItem newitem = NewItem;
+            object newitem = NewItem;
             if (newitem is not null && newitem.GetType().GetMethod("Invoke") is not null)
             {
-                newitem = (CreateNewItem)newitem.Invoke();
+                newitem = NewItem.Invoke();
             }
             if(newitem == null)
             {

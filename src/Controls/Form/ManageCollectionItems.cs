@@ -51,10 +51,10 @@ namespace Melriria.WPF.Controls.Form
                 return null;
             }
             // The item comes from NewItem. A null result throws.
-            CreateNewItem newitem = NewItem;
+            object newitem = NewItem;
             if (newitem is not null && newitem.GetType().GetMember("Invoke") is not null)
             {
-                newitem = (CreateNewItem)newitem.Invoke();
+                newitem = NewItem.Invoke();
             }
             if(newitem == null)
             {
@@ -64,14 +64,14 @@ namespace Melriria.WPF.Controls.Form
             return(newitem);
         }
         /// <summary>
-        /// Collection.Remove by integer uses the runtime's 1-based position, so the index passed in
-        /// is treated as that position.
+        /// Collection.Remove by integer uses the runtime's 1-based position, so the 0-based index
+        /// passed in is moved up by one.
         /// </summary>
         public void Delete(int index)
         {
             if (CanDelete)
             {
-                ((Collection)Items).Remove((int)index);
+                ((Collection)Items).Remove(index + 1);
             }
             return;
         }

@@ -63,10 +63,10 @@ namespace Melriria.WPF.Controls.Form
                 return null;
             }
             // A null result from NewItem throws MissingMemberException.
-            CreateNewItem newitem = NewItem;
+            object newitem = NewItem;
             if (newitem is not null && newitem.GetType().GetMember("Invoke") is not null)
             {
-                newitem = (CreateNewItem)newitem.Invoke();
+                newitem = NewItem.Invoke();
             }
             if(newitem == null)
             {

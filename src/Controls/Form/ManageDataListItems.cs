@@ -64,19 +64,19 @@ namespace Melriria.WPF.Controls.Form
 
         }
         /// <summary>
-        /// RemoveAt throws on an index out of range.
+        /// Delete throws on an index out of range.
         /// </summary>
         public void Delete(int index)
         {
             if (CanDelete)
             {
-                ((DataList)Items).Rows.RemoveAt(index);
+                ((DataList)Items).Rows.Delete(index);
             }
             return;
         }
         public ICollectionView View()
         {
-            return (CollectionViewSource.GetDefaultView(((DataList)Items).Rows));
+            return (CollectionViewSource.GetDefaultView(((DataList)Items).Rows.Rows));
         }
 
 

@@ -43,10 +43,9 @@ namespace Melriria.WPF.Controls.Form
                 
                 if (_columnNames.Count == 0)
                 {
-                    // The cast requires the Keys collection to be an IEnumerable<string>, so the
-                    // keys must be strings. The list is a snapshot: keys added later appear only
+                    // The keys must be strings, or the cast throws. The list is a snapshot: keys added later appear only
                     // after the context is reassigned.
-                    _columnNames.AddRange((IEnumerable<string>)_dataContext.Keys);
+                    _columnNames.AddRange(System.Linq.Enumerable.Cast<string>(_dataContext.Keys));
                 }
                 return _columnNames;
             }

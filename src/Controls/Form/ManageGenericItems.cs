@@ -54,7 +54,7 @@ namespace Melriria.WPF.Controls.Form
             // throws.
             if (item == null) item = Activator.CreateInstance(Items.GetType().GenericTypeArguments[0]);
             if (Items.GetType().GetMember("Add") == null) throw new MemberAccessException("Missing Add method");
-            ((dynamic)Items).Add(item);
+            ((dynamic)Items).Add((dynamic)item);
             return item;
         }
 

@@ -25,13 +25,13 @@ namespace Melriria.WPF.Controls.Form
                 items = ((Melriria.WPF.Data.List.Row)((Melriria.WPF.Data.List.RowCollection)items)[0]).OwnerList;
             if (items.GetType().IsArray)
                 return new ManageArrayItems(items);
-            // A configured default factory wins; otherwise the first entry is cast to the factory
-            // type, so a non-factory entry throws.
+            // A configured default factory wins; otherwise the first entry is used when it is a
+            // factory, and any other entry leaves NewItem unset.
             if (items is System.Collections.ArrayList)
-                return new ManageArrayListItems(items) { NewItem = (CreateNewItem)(mGlobal.Defaults["Form.Items.New"] != null ? mGlobal.Defaults["Form.Items.New"] : (((System.Collections.ArrayList)items).Count > 0 ? ((System.Collections.ArrayList)items)[0] : null)) };
+                return new ManageArrayListItems(items) { NewItem = (mGlobal.Defaults["Form.Items.New"] != null ? mGlobal.Defaults["Form.Items.New"] : (((System.Collections.ArrayList)items).Count > 0 ? ((System.Collections.ArrayList)items)[0] : null)) as CreateNewItem };
             // VisualBasic Collection indexes from 1, so [1] is its first entry.
             if (items is Microsoft.VisualBasic.Collection)
-                return new ManageCollectionItems(items) { NewItem = (CreateNewItem)(mGlobal.Defaults["Form.Items.New"] != null ? mGlobal.Defaults["Form.Items.New"] : (((Microsoft.VisualBasic.Collection)items).Count > 0 ? ((Microsoft.VisualBasic.Collection)items)[1] : null)) };
+                return new ManageCollectionItems(items) { NewItem = (mGlobal.Defaults["Form.Items.New"] != null ? mGlobal.Defaults["Form.Items.New"] : (((Microsoft.VisualBasic.Collection)items).Count > 0 ? ((Microsoft.VisualBasic.Collection)items)[1] : null)) as CreateNewItem };
             if (items is Melriria.WPF.Data.List.DataList)
                 return new ManageDataListItems(items);
             if (items is System.Data.DataTable)
