@@ -344,6 +344,7 @@ namespace Melriria.WPF.Data.Sql
 				{
 					dataList.Rows.NewRow((IDataReader)sqlDataReader, true, false);
 				}
+				dataList.Rows.ChangeHandler = this;
 				return dataList;
 			}
 		}
@@ -397,7 +398,7 @@ namespace Melriria.WPF.Data.Sql
 					}
 					num++;
 				}
-				using (IEnumerator<Row> enumerator = list.Rows.Changed().GetEnumerator())
+				using (IEnumerator<Row> enumerator = new List<Row>(list.Rows.Changed()).GetEnumerator())
 				{
 					while (enumerator.MoveNext())
 					{
