@@ -26,6 +26,8 @@ public sealed class Result
     public List<object?[]> Rows = new();
     public long Count = -1;
     public string? Error;
+    /// <summary>TDS's code for the statement: SELECT 0xC1, INSERT 0xC3, DELETE 0xC4, UPDATE 0xC5.</summary>
+    public ushort Command;
 
     public static Result Failure(string message) => new() { Error = message };
 }
@@ -130,7 +132,9 @@ INSERT INTO sys_schemas VALUES(1, 'dbo');");
                 results.Add(new Result());
                 break;
             case Simple simple:
-                results.Add(Query(Translate(simple.Tokens), parameters));
+                var result = Query(Translate(simple.Tokens), parameters);
+                result.Command = simple.Tokens[0].Text.ToUpperInvariant() switch { "SELECT" => 0xC1, "INSERT" => 0xC3, "DELETE" => 0xC4, "UPDATE" => 0xC5, _ => 0 };
+                results.Add(result);
                 break;
         }
     }

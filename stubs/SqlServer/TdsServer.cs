@@ -58,7 +58,7 @@ public sealed class TdsServer : IDisposable
                         case 0x10: WriteLoginAck(response); break;
                         case 0x01: WriteResults(response, _database.Run(BatchText(payload), new()), false); break;
                         case 0x03: RunRpc(response, payload); break;
-                        case 0x06: response.Done(0x20, 0, false); break;
+                        case 0x06: response.Done(0x20, 0, false, 0); break;
                         default: return;
                     }
                     Send(stream, response.ToArray());
@@ -149,7 +149,7 @@ public sealed class TdsServer : IDisposable
         w.Byte((byte)(name.Length / 2)); w.Bytes(name);
         w.Bytes(new byte[] { 16, 0, 0, 0 });
         w.EnvChange(4, PacketSize.ToString(), PacketSize.ToString());
-        w.Done(0, 0, false);
+        w.Done(0, 0, false, 0);
     }
 
     /// <summary>
@@ -176,12 +176,12 @@ public sealed class TdsServer : IDisposable
             results = _database.Run((string)values[0].Value!, values.Skip(2).ToList());
         WriteResults(w, results, true);
         w.Byte(0x79); w.Int(0);
-        w.Byte(0xFE); w.UShort((ushort)(results.Any(r => r.Error != null) ? 0x02 : 0x00)); w.UShort(0xE0); w.Long(0);
+        w.Byte(0xFE); w.UShort((ushort)(results.Any(r => r.Error != null) ? 0x02 : 0x00)); w.UShort(0); w.Long(0);
     }
 
     private static void WriteResults(TokenWriter w, List<Result> results, bool inProc)
     {
-        if (results.Count == 0 && !inProc) w.Done(0, 0, false);
+        if (results.Count == 0 && !inProc) w.Done(0, 0, false, 0);
         for (int i = 0; i < results.Count; i++)
         {
             var result = results[i];
@@ -189,7 +189,7 @@ public sealed class TdsServer : IDisposable
             if (result.Error != null)
             {
                 w.Error(result.Error);
-                w.Done((ushort)(more | 0x02), 0, inProc);
+                w.Done((ushort)(more | 0x02), 0, inProc, 0);
                 continue;
             }
             if (result.Columns != null)
@@ -197,7 +197,7 @@ public sealed class TdsServer : IDisposable
                 w.ColumnMetadata(result.Columns);
                 foreach (var row in result.Rows) w.Row(result.Columns, row);
             }
-            w.Done((ushort)(more | (result.Count >= 0 ? 0x10 : 0x00)), Math.Max(result.Count, 0), inProc);
+            w.Done((ushort)(more | (result.Count >= 0 ? 0x10 : 0x00)), Math.Max(result.Count, 0), inProc, result.Command);
         }
     }
 }
@@ -369,11 +369,11 @@ internal sealed class TokenWriter
         BVarChar(oldValue);
     }
 
-    public void Done(ushort status, long count, bool inProc)
+    public void Done(ushort status, long count, bool inProc, ushort command)
     {
         Byte(inProc ? (byte)0xFF : (byte)0xFD);
         UShort(status);
-        UShort(0xC1);
+        UShort(command);
         Long(count);
     }
 
