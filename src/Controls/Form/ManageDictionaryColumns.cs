@@ -43,8 +43,8 @@ namespace Melriria.WPF.Controls.Form
                 
                 if (_columnNames.Count == 0)
                 {
-                    // The keys must be strings, or the cast throws. The list is a snapshot: keys added later appear only
-                    // after the context is reassigned.
+                    // The keys must be strings, or the cast throws. The list is a snapshot: keys
+                    // added later appear only after the context is reassigned.
                     _columnNames.AddRange(System.Linq.Enumerable.Cast<string>(_dataContext.Keys));
                 }
                 return _columnNames;
