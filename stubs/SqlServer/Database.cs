@@ -5,7 +5,9 @@
 // creates is also written into sys_* tables laid out like SQL Server's sys.tables, sys.columns,
 // sys.types, sys.indexes, sys.index_columns and sys.identity_columns, so catalog queries over
 // sys.* run against the tables as the stand-in holds them. An identity column must be the whole
-// primary key: it becomes SQLite's INTEGER PRIMARY KEY, which numbers rows from 1 by 1.
+// primary key: it becomes SQLite's INTEGER PRIMARY KEY, which a trigger renumbers from the seed by
+// the increment. Triggers also store 'True'/'False' written to a bit column as 1/0, and such a
+// literal compared with a bit column's name is written as 1/0.
 using System.Data;
 using System.Globalization;
 using System.Text;
@@ -63,10 +65,19 @@ public sealed class Database : IDisposable
     private readonly SqliteConnection _connection = new("Data Source=:memory:");
     private readonly object _sync = new();
     private bool _inTransaction;
+    private readonly Dictionary<long, (long Next, long Increment)> _identities = new();
+    private long? _scopeIdentity;
 
     public Database()
     {
         _connection.Open();
+        _connection.CreateFunction("next_identity", (long table) =>
+        {
+            var (next, increment) = _identities[table];
+            _identities[table] = (next + increment, increment);
+            return (_scopeIdentity = next).Value;
+        });
+        _connection.CreateFunction("scope_identity", () => _scopeIdentity);
         Execute(@"CREATE TABLE sys_schemas(schema_id INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE);
 CREATE TABLE sys_tables(object_id INTEGER PRIMARY KEY, name TEXT COLLATE NOCASE, schema_id INTEGER);
 CREATE TABLE sys_types(user_type_id INTEGER PRIMARY KEY, name TEXT);
@@ -361,11 +372,18 @@ WHERE t.name = $table AND c.name = $column", new[] { ("$table", (object?)table),
 
     /// <summary>
     /// Writes the tokens back as SQLite: [schema].[table] and dbo.table become "table", sys.x
-    /// becomes sys_x, WITH(NOLOCK) is dropped, 0x.. becomes X'..' and SCOPE_IDENTITY becomes
-    /// last_insert_rowid.
+    /// becomes sys_x, WITH(NOLOCK) is dropped, 0x.. becomes X'..' and 'True'/'False' next to
+    /// =, &lt;&gt; or != and a bit column's name becomes 1/0.
     /// </summary>
-    private static string Translate(List<Token> tokens)
+    private string Translate(List<Token> tokens)
     {
+        bool IsBit(int column, int op)
+        {
+            if (column < 0 || column >= tokens.Count || tokens[op].Text is not ("=" or "<>" or "!=") || tokens[column].Kind is not (TokenKind.Name or TokenKind.Word)) return false;
+            using var command = Command(@"SELECT 1 FROM sys_columns c JOIN sys_types tp ON tp.user_type_id = c.user_type_id
+WHERE tp.name = 'bit' AND c.name = $name", new[] { ("$name", (object?)tokens[column].Text) });
+            return command.ExecuteScalar() != null;
+        }
         var sql = new StringBuilder();
         for (int i = 0; i < tokens.Count; i++)
         {
@@ -384,7 +402,8 @@ WHERE t.name = $table AND c.name = $column", new[] { ("$table", (object?)table),
             }
             else if (token.Kind == TokenKind.Name) text = Quote(token.Text);
             else if (token.Kind == TokenKind.Number && token.Text.StartsWith("0x", StringComparison.OrdinalIgnoreCase)) text = $"X'{token.Text[2..]}'";
-            else if (token.Is("SCOPE_IDENTITY")) text = "last_insert_rowid";
+            else if (token.Kind == TokenKind.Text && token.Text.ToLowerInvariant() is "'true'" or "'false'" && (IsBit(i - 2, i - 1) || IsBit(i + 2, i + 1)))
+                text = token.Text.Equals("'true'", StringComparison.OrdinalIgnoreCase) ? "1" : "0";
             else text = token.Text;
             bool joined = sql.Length == 0 || text == "." || sql[^1] == '.';
             sql.Append(joined ? text : " " + text);
@@ -504,7 +523,14 @@ FROM sys_types WHERE name = $type",
                 ("$nullable", c.NotNull || c.Identity || keyOrder > 0 ? 0 : 1), ("$identity", c.Identity ? 1 : 0), ("$type", c.Type));
             if (keyOrder > 0) Execute("INSERT INTO sys_index_columns VALUES($id, 1, $column, $order)", ("$id", objectId), ("$column", i + 1), ("$order", keyOrder));
             if (c.Identity) Execute("INSERT INTO sys_identity_columns VALUES($id, $column, $seed, $increment)", ("$id", objectId), ("$column", i + 1), ("$seed", c.Seed), ("$increment", c.Increment));
+            if (c.Identity) _identities[objectId] = (c.Seed, c.Increment);
         }
+        var bits = columns.Where(c => c.Type == "bit").Select(c => Quote(c.Name))
+            .Select(c => $"{c} = CASE WHEN lower({c}) IN ('true', 'false') THEN lower({c}) = 'true' ELSE {c} END").ToList();
+        var onInsert = rowId == null ? bits : bits.Prepend($"{Quote(rowId)} = next_identity({objectId})").ToList();
+        foreach (var (when, sets) in new[] { ("INSERT", onInsert), ("UPDATE", bits) })
+            if (sets.Count > 0)
+                Execute($"CREATE TRIGGER {Quote(table + "_" + when)} AFTER {when} ON {Quote(table)} BEGIN UPDATE {Quote(table)} SET {string.Join(", ", sets)} WHERE rowid = NEW.rowid; END");
     }
 
     /// <summary>
