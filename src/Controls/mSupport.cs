@@ -98,7 +98,7 @@ namespace Melriria.WPF.Controls
 				{
 					underscore[i] = ' ';
 				}
-				else if (underscore[i] == char.ToUpper(underscore[i]) & underscore[i - 1] == char.ToLower(underscore[i - 1]))
+				else if (underscore[i] == char.ToUpper(underscore[i]) & underscore[i - 1] == char.ToLower(underscore[i - 1]) & underscore[i - 1] != '_')
 				{
 					underscore.Insert(i, ' ');
 				}

@@ -12,6 +12,8 @@ public class ControlsTests
     [Theory]
     [InlineData("orderDate_total", "Order Date total")]
     [InlineData("customerName", "Customer Name")]
+    [InlineData("First_Name", "First Name")]
+    [InlineData("Order_ID", "Order ID")]
     [InlineData("", "")]
     public void CamelToName(string value, string expected)
     {

@@ -75,12 +75,14 @@ public class FormsTests
     {
         var array = new ManageArrayItems(new[] { new Person { Name = "a" }, new Person { Name = "b" } });
         var added = array.Add();
-        Assert.IsType<Person>(added);
+        var second = array.Add();
+        Assert.IsType<Person>(second);
         array.Delete(0);
-        var items = (object[])array.Items!;
-        Assert.Equal(2, items.Length);
-        Assert.Equal("b", ((Person)items[0]).Name);
+        var items = Assert.IsType<Person[]>(array.Items);
+        Assert.Equal(3, items.Length);
+        Assert.Equal("b", items[0].Name);
         Assert.Same(added, items[1]);
+        Assert.Same(second, items[2]);
 
         var arrayList = new ArrayList { new Person { Name = "a" } };
         var arrayListItems = new ManageArrayListItems(arrayList) { CanAdd = true, CanDelete = true, NewItem = () => new Person() };

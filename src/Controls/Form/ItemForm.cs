@@ -252,12 +252,16 @@ namespace Melriria.WPF.Controls.Form
 
           DataContextChanged?.Invoke(this, new DataContextChangedEventArgs() { ChangedTo = value });
           // Columns are regenerated only when the bound type changes; moving between records of
-          // the same type keeps the existing columns and controls.
+          // the same type keeps the existing columns and controls, and the command stacks that
+          // followed the old record follow the new one.
           if (
             value is not null && ColumnMaker is not null &&
             (oldDataContext is null || DataContext.GetType() != oldDataContext.GetType())
           )
             ColumnMaker.Create(this, _columns);
+          else if (Container.Tag is List<CommandStack> stacks)
+            foreach (var stack in stacks)
+              if (stack.CommandSource == oldDataContext) stack.CommandSource = value;
         }
       }
     }

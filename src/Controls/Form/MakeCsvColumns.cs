@@ -68,12 +68,12 @@ public class MakeCsvColumns : IMakeColumns, IMapColumns
   }
 
   /// <summary>
-  /// Appends to columns without clearing it, so calling Create twice on the same collection adds
-  /// the fields again.
+  /// Replaces the whole field list, so repeated calls do not duplicate fields.
   /// </summary>
   public void Create(ItemForm @base, ObservableCollection<BaseColumnFactory> columns)
   {
     object data_type_part0 = @base.DataContext;
+    columns.Clear();
     string data_type_part1 = FieldList;
     // An empty FieldList splits into one empty token, which the empty-name check below skips, so
     // no columns are added.

@@ -166,6 +166,7 @@ namespace Melriria.WPF.Controls.Form
          @base.Container.Children.Clear();
          @base.Container.ColumnDefinitions.Clear();
          @base.Container.RowDefinitions.Clear();
+         @base.Container.Tag = new List<CommandStack>();
          MakeForm(@base, @base.Container, true, Lines, list);
          // Trailing spacing row below the last generated row.
          @base.Container.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(@base.LineSpacing) });
@@ -470,6 +471,7 @@ namespace Melriria.WPF.Controls.Form
                buttons = Trim(Strings.Left(buttons, buttons.Length - 1));
             }
             ((CommandStack)comStack).Buttons = buttons;
+            ((List<CommandStack>)Form.Container.Tag).Add((CommandStack)comStack);
          }
 
          // Width and MaxWidth follow the scroller's viewport width. The margin is driven by the

@@ -52,8 +52,8 @@ namespace Melriria.WPF.Controls.Form
 				Dictionary<string, System.Windows.FrameworkElement> dictionary = new Dictionary<string, System.Windows.FrameworkElement>(StringComparer.CurrentCultureIgnoreCase);
 				int num = 0;
 				List<CommandStack> list = new List<CommandStack>();
-				// The container's Tag is replaced by a fresh, empty command-stack list on every
-				// build.
+				// The container's Tag is replaced by a fresh command-stack list on every build, which
+				// the button bars below join.
 				@base.Container.Tag = list;
 				@base.Container.Children.Clear();
 				@base.Container.ColumnDefinitions.Clear();
@@ -104,6 +104,7 @@ namespace Melriria.WPF.Controls.Form
 					});
 					FrameworkElement frameworkElement = (FrameworkElement)(object)@base.ButtonMaker
 						.Invoke(@base);
+					if (frameworkElement is CommandStack) list.Add((CommandStack)frameworkElement);
 					frameworkElement.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
 					Grid.SetRow(frameworkElement, num);
 					Grid.SetColumn(frameworkElement, 0);
@@ -175,6 +176,7 @@ namespace Melriria.WPF.Controls.Form
 						Height = new GridLength(1.0, GridUnitType.Auto)
 					});
 					FrameworkElement frameworkElement4 = (FrameworkElement)(object)@base.ButtonMaker.Invoke(@base);
+					if (frameworkElement4 is CommandStack) list.Add((CommandStack)frameworkElement4);
 					frameworkElement4.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
 					frameworkElement4.MaxWidth = 640.0;
 					Grid.SetRow(frameworkElement4, num);

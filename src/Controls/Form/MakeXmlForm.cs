@@ -100,6 +100,7 @@ namespace Melriria.WPF.Controls.Form
 			container.Children.Clear();
 			container.RowDefinitions.Clear();
 			container.ColumnDefinitions.Clear();
+			container.Tag = new List<CommandStack>();
 			Dictionary<string, System.Windows.FrameworkElement> dictionary = new Dictionary<string, System.Windows.FrameworkElement>(StringComparer.CurrentCultureIgnoreCase);
 			AddColumn(container, _oneStar);
 			if (@base.Title != null)

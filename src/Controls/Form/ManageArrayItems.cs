@@ -5,8 +5,8 @@ using System.Windows.Data;
 namespace Melriria.WPF.Controls.Form
 {
     /// <summary>
-    /// Manages a fixed-size array. Adding or deleting replaces Items with a new object[] of the new
-    /// length.
+    /// Manages a fixed-size array. Adding or deleting replaces Items with a new array of the same
+    /// element type and the new length.
     /// </summary>
     public class ManageArrayItems : IManageItems
     {
@@ -69,10 +69,10 @@ namespace Melriria.WPF.Controls.Form
             }
             var array = (Array)Items;
             // The array grows by one, for example 3 items become 4 with the new item last. The
-            // result is always object[], whatever the original element type.
-            var resized = new object[array.Length + 1];
+            // result keeps the original element type.
+            var resized = Array.CreateInstance(array.GetType().GetElementType(), array.Length + 1);
             Array.Copy(array, resized, array.Length);
-            resized[resized.Length - 1] = newitem;
+            resized.SetValue(newitem, resized.Length - 1);
             Items = resized;
             return (newitem);
         }
@@ -90,7 +90,7 @@ namespace Melriria.WPF.Controls.Form
                     array.SetValue(array.GetValue(i + 1), i);
                 }
                 // Math.Max keeps the length at zero when the array is already empty.
-                var resized = new object[Math.Max(array.Length - 1, 0)];
+                var resized = Array.CreateInstance(array.GetType().GetElementType(), Math.Max(array.Length - 1, 0));
                 Array.Copy(array, resized, resized.Length);
                 Items = resized;
             }
