@@ -522,8 +522,11 @@ FROM sys_types WHERE name = $type",
                 ("$id", objectId), ("$column", i + 1), ("$name", c.Name), ("$max", maxLength), ("$precision", precision), ("$scale", scale),
                 ("$nullable", c.NotNull || c.Identity || keyOrder > 0 ? 0 : 1), ("$identity", c.Identity ? 1 : 0), ("$type", c.Type));
             if (keyOrder > 0) Execute("INSERT INTO sys_index_columns VALUES($id, 1, $column, $order)", ("$id", objectId), ("$column", i + 1), ("$order", keyOrder));
-            if (c.Identity) Execute("INSERT INTO sys_identity_columns VALUES($id, $column, $seed, $increment)", ("$id", objectId), ("$column", i + 1), ("$seed", c.Seed), ("$increment", c.Increment));
-            if (c.Identity) _identities[objectId] = (c.Seed, c.Increment);
+            if (c.Identity)
+            {
+                Execute("INSERT INTO sys_identity_columns VALUES($id, $column, $seed, $increment)", ("$id", objectId), ("$column", i + 1), ("$seed", c.Seed), ("$increment", c.Increment));
+                _identities[objectId] = (c.Seed, c.Increment);
+            }
         }
         var bits = columns.Where(c => c.Type == "bit").Select(c => Quote(c.Name))
             .Select(c => $"{c} = CASE WHEN lower({c}) IN ('true', 'false') THEN lower({c}) = 'true' ELSE {c} END").ToList();
@@ -593,7 +596,7 @@ internal static class Values
         _ => Convert.ToInt64(value, Invariant),
     };
 
-    public static bool ToBool(object value) => value is string s && bool.TryParse(s, out bool b) ? b : ToDouble(value) != 0;
+    public static bool ToBool(object value) => ToDouble(value) != 0;
 
     public static double ToDouble(object value) => Convert.ToDouble(value, Invariant);
 
