@@ -172,6 +172,8 @@ public sealed class TdsServer : IDisposable
         List<Result> results;
         if (!procedure.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase) || values.Count == 0)
             results = new() { Result.Failure($"Could not find stored procedure '{procedure}'.") };
+        else if (reader.NotSupplied.Count > 0)
+            results = new() { Result.Failure($"The parameterized query expects the parameter '{reader.NotSupplied[0]}', which was not supplied.") };
         else
             results = _database.Run((string)values[0].Value!, values.Skip(2).ToList());
         WriteResults(w, results, true);
@@ -213,6 +215,9 @@ internal sealed class RpcReader
 
     public RpcReader(byte[] data, int start) { _data = data; _pos = start; }
 
+    /// <summary>Parameters sent with the default-value flag: a null value in SqlClient.</summary>
+    public readonly List<string> NotSupplied = new();
+
     public bool AtEnd => _pos >= _data.Length || _data[_pos] == 0xFF || _data[_pos] == 0x80;
 
     public ushort UShort() { var v = BitConverter.ToUInt16(_data, _pos); _pos += 2; return v; }
@@ -230,7 +235,7 @@ internal sealed class RpcReader
     public (string, object?) Parameter()
     {
         string name = Unicode(Byte());
-        Byte();
+        if ((Byte() & 0x02) != 0) NotSupplied.Add(name);
         byte type = Byte();
         switch (type)
         {

@@ -174,6 +174,34 @@ public class DataListTests
 
         list.Rows.Filter = r => (int)r.get_CurrentValue("Age") > 10;
         Assert.Equal(new[] { "Ann", "Cy" }, Names(list));
+
+        list.Rows.Filter = r => true;
+        list.Rows.NewRow(new object[] { null, 1 }, true, false);
+        list.Rows.Sort(new[] { new OrderItem("Name") });
+        Assert.Equal(new[] { null, "Ann", "Bo", "Cy" }, Names(list));
+    }
+
+    [Fact]
+    public void ListMembersFollowTheFilter()
+    {
+        var list = People();
+        list.Rows.Filter = r => (int)r.get_CurrentValue("Age") > 10;
+        IList rows = list.Rows;
+
+        var copy = new object[rows.Count];
+        rows.CopyTo(copy, 0);
+        Assert.Equal(new[] { "Cy", "Ann" }, copy.Cast<Row>().Select(r => r.get_CurrentValue("Name")));
+        Assert.Equal(copy, rows.Cast<object>());
+
+        rows[1] = list.Rows.NewRow(new object[] { "Di", 50 }, false, false);
+        Assert.Equal(new[] { "Cy", "Di" }, Names(list));
+
+        rows.RemoveAt(0);
+        rows.Insert(0, list.Rows.NewRow(new object[] { "Ed", 60 }, false, false));
+        Assert.Equal(new[] { "Ed", "Di" }, Names(list));
+        list.Rows.Delete(1);
+        Assert.Equal(new[] { "Ed" }, Names(list));
+        Assert.Equal("Di", list.Rows.Deleted().Single().get_CurrentValue("Name"));
     }
 
     [Fact]

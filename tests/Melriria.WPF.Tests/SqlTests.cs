@@ -1,5 +1,6 @@
 using System;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using Melriria.WPF.Data;
 using Melriria.WPF.Data.List;
@@ -43,6 +44,9 @@ public class SqlTests : IClassFixture<SqlServerFixture>
         var some = SqlSupport.GetList("SELECT Name FROM [dbo].[Pets] WHERE Age > @a AND Name <> @b", _sql.Server.ConnectionString, SqlSupport.MakeParameters(new object[] { "@a", 1, "@b", "Rex" }));
         Assert.Equal("Tom", some.Rows[0, "Name"]);
         Assert.Equal(1, some.Rows.Count);
+
+        var unaged = SqlSupport.GetList("SELECT Name FROM [dbo].[Pets] WHERE Age IS NULL AND @a IS NULL", _sql.Server.ConnectionString, new[] { new Parameter("@a") });
+        Assert.Equal("Kit", unaged.Rows[0, "Name"]);
     }
 
     private const string People = "CREATE TABLE [dbo].[{0}] (Id int IDENTITY(1,1) NOT NULL, Name nvarchar(50) NOT NULL, Salary decimal(10,2) NULL, "
@@ -138,6 +142,8 @@ public class SqlTests : IClassFixture<SqlServerFixture>
         var again = table.GetData();
         Assert.Equal(new object[] { "Annie", "Cy", "Gus" }, Column(again, "Name"));
         Assert.Equal(3.5, again.Rows[1, "Score"]);
+        table.SaveRow((Row)again.Rows[0]);
+        Assert.Equal(3, table.GetData().Rows.Count);
 
         var missing = (Row)again.Rows.NewRow();
         Assert.Throws<SqlException>(() => table.InsertRow(missing));
@@ -154,6 +160,20 @@ public class SqlTests : IClassFixture<SqlServerFixture>
         Assert.Equal("'2024-01-02 12:30:45'", SqlSupport.SqlValue(new DateTime(2024, 1, 2, 12, 30, 45, 678)));
         Assert.Equal("'O''Brien'", SqlSupport.SqlValue("O'Brien"));
         Assert.Equal("''", SqlSupport.SqlValue(null));
+
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(new[] { "12.5", "2.25" }, new[] { SqlSupport.SqlValue(12.5m), SqlSupport.SqlValue(2.25) });
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+
+        var values = Enumerable.Range(0, 20000).ToArray();
+        Assert.Equal(values.Select(i => i.ToString()), values.AsParallel().AsOrdered().Select(i => SqlSupport.SqlValue(i)));
     }
 
     [Fact]

@@ -34,11 +34,11 @@ namespace Melriria.WPF.Data.List
 
 			for (int i = 0, loopTo = _sort.Count() - 1; i <= loopTo; i++)
 			{
-				// Values must implement IComparable; a null first value throws on CompareTo.
+				// Values must implement IComparable; a null value sorts before any other.
 				var val1 = (System.IComparable)a.get_CurrentValue(_index[i]);
 				var val2 = (System.IComparable)b.get_CurrentValue(_index[i]);
 
-				int flag = val1.CompareTo(val2);
+				int flag = System.Collections.Comparer.Default.Compare(val1, val2);
 				if (flag != 0)
 				{
 					if (_sort.ElementAtOrDefault(i).Ascending)

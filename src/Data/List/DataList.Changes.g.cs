@@ -24,7 +24,7 @@ namespace Melriria.WPF.Data.List {
 
         public void FixColumns()
         {
-            _values = (object[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(_values, new object[_parent.Columns.Count + 1]);
+            _values = (object[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray(_values, new object[_parent.Columns.Count]);
         }
 
     }

@@ -41,8 +41,7 @@ namespace Melriria.WPF.Data.List {
             }
             _parent = parent;
 			var cnt = _parent.Columns.Count;
-			// because new object[] counts goes 0 -> count -1
-			_values = new object[cnt + 1];
+			_values = new object[cnt];
 
 			// we should populate all columns w/ the DefaultValue
 			// from the containing list
@@ -65,7 +64,7 @@ namespace Melriria.WPF.Data.List {
 			_parent = parent;
             var colCnt = parent.Columns.Count;
             var valCnt = -1;
-            _values = new object[colCnt + 1];
+            _values = new object[colCnt];
             foreach (var o in values) {
                 valCnt += 1;
                 if (valCnt >= colCnt) {
@@ -94,7 +93,7 @@ namespace Melriria.WPF.Data.List {
 			_parent = parent;
 			var colCnt = parent.Columns.Count;
 			var valCnt = values.FieldCount-1;
-            _values = new object[colCnt + 1];
+            _values = new object[colCnt];
             values.GetValues(_values);
             for (var i = 0; i <= valCnt && i < _values.Length; i += 1) {
 				// convert database nulls to the C# equivelent, a null

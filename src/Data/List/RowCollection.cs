@@ -332,8 +332,9 @@ namespace Melriria.WPF.Data.List
         private List<Row> _deleted;
 
         /// <summary>
-        /// Count, the indexers and Delete all work on the filtered rows. The IList members below
-        /// work on the full row list.
+        /// Count, the indexers, Delete, CopyTo and the enumerator work on the filtered rows.
+        /// IndexOf, Insert and RemoveAt take positions in the full row list, and the filtered rows
+        /// are rebuilt after each change.
         /// </summary>
         public int Count
         {
@@ -352,8 +353,8 @@ namespace Melriria.WPF.Data.List
         }
 
         /// <summary>
-        /// The getter checks against the visible rows, but the setter writes into the full list by
-        /// raw position.
+        /// The getter and the setter both work on the visible rows; the setter puts the row at the
+        /// same place in the full list.
         /// </summary>
         public object this[int index]
         {
@@ -373,7 +374,8 @@ namespace Melriria.WPF.Data.List
 
             set
             {
-                _rows[index] = value;
+                _rows[_filteredIndex[index]] = value;
+                DoFilter();
             }
         }
 
@@ -588,8 +590,8 @@ namespace Melriria.WPF.Data.List
 
         public void CopyTo(Array array, int index)
         {
-            // The target array must be an object array, or the cast throws.
-            _rows.CopyTo((object[])array, index);
+            // Only the visible rows are copied, as Count and the enumerator give them.
+            ((ICollection)_filtered).CopyTo(array, index);
         }
 
         int ICollection.Count
@@ -661,6 +663,7 @@ namespace Melriria.WPF.Data.List
         public void Insert(int index, object value)
         {
             _rows.Insert(index, value);
+            DoFilter();
         }
 
         bool IList.IsFixedSize
@@ -682,16 +685,18 @@ namespace Melriria.WPF.Data.List
         public void Remove(object value)
         {
             _rows.Remove(value);
+            DoFilter();
         }
 
         public void RemoveAt(int index)
         {
             _rows.RemoveAt(index);
+            DoFilter();
         }
 
         public IEnumerator GetEnumerator()
         {
-            return _rows.GetEnumerator();
+            return _filtered.GetEnumerator();
         }
         #endregion
     }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
@@ -45,8 +46,8 @@ namespace Melriria.WPF.Data.Sql
                             {
                                 Parameter p = en.Current;
                                 // Each parameter's type is inferred from its value by
-                                // AddWithValue.
-                                cmd.Parameters.AddWithValue(p.Name, RuntimeHelpers.GetObjectValue(p.Value));
+                                // AddWithValue; a null value is sent as SQL NULL.
+                                cmd.Parameters.AddWithValue(p.Name, RuntimeHelpers.GetObjectValue(p.Value) ?? DBNull.Value);
                             }
                         }
                         finally
@@ -226,42 +227,45 @@ namespace Melriria.WPF.Data.Sql
                 }
             }
 
-            // Every call reuses one static builder, so calls from two threads at once would mix
-            // their output; clearing the length here drops the previous call's text.
-            sqlValueBuilder.Length = 0;
-            // Byte arrays become a hex literal with two lowercase digits per byte, e.g. {0x0A,
-            // 0xFF} gives 0x0aff; an empty array gives just 0x.
-            if (v is byte[] && Information.IsArray(RuntimeHelpers.GetObjectValue(v)))
+            // Every call reuses one static builder, so the lock keeps calls from two threads
+            // apart; clearing the length here drops the previous call's text.
+            lock (sqlValueBuilderInit)
             {
-                sqlValueBuilder.Append("0x");
-                for (int i = 0, loopTo = ((byte[])v).Length - 1; i <= loopTo; i++)
-                    {
-                    byte b = ((byte[])v)[i];
-                    sqlValueBuilder.Append($"{b:x2}");
+                sqlValueBuilder.Length = 0;
+                // Byte arrays become a hex literal with two lowercase digits per byte, e.g. {0x0A,
+                // 0xFF} gives 0x0aff; an empty array gives just 0x.
+                if (v is byte[] && Information.IsArray(RuntimeHelpers.GetObjectValue(v)))
+                {
+                    sqlValueBuilder.Append("0x");
+                    for (int i = 0, loopTo = ((byte[])v).Length - 1; i <= loopTo; i++)
+                        {
+                        byte b = ((byte[])v)[i];
+                        sqlValueBuilder.Append($"{b:x2}");
+                    }
                 }
-            }
-            else if (v is byte || v is int || v is long || v is float || v is double || v is decimal)
-            {
-                sqlValueBuilder.Append(Operators.ConcatenateObject("", v));
-            }
-            else if (v is DateTime)
-            {
-                sqlValueBuilder.Append("'");
-                // Fractions of a second are dropped, so 12:30:45.678 is written as '2024-01-02
-                // 12:30:45'.
-                sqlValueBuilder.Append(Strings.Format(RuntimeHelpers.GetObjectValue(v), "yyyy-MM-dd HH:mm:ss"));
-                sqlValueBuilder.Append("'");
-            }
-            else
-            {
-                sqlValueBuilder.Append("'");
-                // Doubling single quotes keeps the value inside one literal: O'Brien becomes
-                // 'O''Brien'. A null value concatenates to an empty string and yields ''.
-                sqlValueBuilder.Append(Strings.Replace(Conversions.ToString(Operators.ConcatenateObject("", v)), "'", "''"));
-                sqlValueBuilder.Append("'");
-            }
+                else if (v is byte || v is int || v is long || v is float || v is double || v is decimal)
+                {
+                    sqlValueBuilder.Append(Convert.ToString(v, CultureInfo.InvariantCulture));
+                }
+                else if (v is DateTime)
+                {
+                    sqlValueBuilder.Append("'");
+                    // Fractions of a second are dropped, so 12:30:45.678 is written as '2024-01-02
+                    // 12:30:45'.
+                    sqlValueBuilder.Append(((DateTime)v).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+                    sqlValueBuilder.Append("'");
+                }
+                else
+                {
+                    sqlValueBuilder.Append("'");
+                    // Doubling single quotes keeps the value inside one literal: O'Brien becomes
+                    // 'O''Brien'. A null value concatenates to an empty string and yields ''.
+                    sqlValueBuilder.Append(Strings.Replace(Conversions.ToString(Operators.ConcatenateObject("", v)), "'", "''"));
+                    sqlValueBuilder.Append("'");
+                }
 
-            return sqlValueBuilder.ToString();
+                return sqlValueBuilder.ToString();
+            }
         }
         public static IEnumerable<Parameter> MakeParameters(IEnumerable values)
         {

@@ -519,12 +519,18 @@ namespace Melriria.WPF.Data.Sql
             else
             {
                 StringBuilder stringBuilder = new StringBuilder();
-                stringBuilder.Append("IF EXISTS(SELECT 1 FROM ");
+                // A row that is neither dirty nor new has no update, so it is only inserted when
+                // it is missing.
+                string update = UpdateSql(row, addSemicolon: false);
+                stringBuilder.Append(update.Length == 0 ? "IF NOT EXISTS(SELECT 1 FROM " : "IF EXISTS(SELECT 1 FROM ");
                 stringBuilder.Append(_fullName);
                 stringBuilder.Append(WhereSql(row));
                 stringBuilder.Append(") ");
-                stringBuilder.Append(UpdateSql(row, addSemicolon: false));
-                stringBuilder.Append(" ELSE ");
+                if (update.Length != 0)
+                {
+                    stringBuilder.Append(update);
+                    stringBuilder.Append(" ELSE ");
+                }
                 stringBuilder.Append(InsertSql(row));
                 result = stringBuilder.ToString();
             }
