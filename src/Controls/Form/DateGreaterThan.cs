@@ -57,8 +57,16 @@ public class DateGreaterThan : ValidationRule
     [DebuggerStepThrough]
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
-        // An entry that cannot become a date throws here instead of giving an invalid result.
-        DateTime dateTime = Conversions.ToDate(value);
-        return new ValidationResult(DateTime.Compare(dateTime, Value) >= 0, $"{Title} is less than {Value}");
+        // An entry that cannot become a date fails validation instead of throwing.
+        bool isValid = false;
+        try
+        {
+            DateTime dateTime = Conversions.ToDate(value);
+            isValid = DateTime.Compare(dateTime, Value) >= 0;
+        }
+        catch (Exception)
+        {
+        }
+        return new ValidationResult(isValid, $"{Title} is less than {Value}");
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -54,8 +55,16 @@ public class DecimalLessThan : ValidationRule
     [DebuggerStepThrough]
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
-        // A non-numeric entry throws here rather than failing validation.
-        decimal num = Conversions.ToDecimal(value);
-        return new ValidationResult(decimal.Compare(num, Value) <= 0, $"{Title} is greater than {Value}");
+        // An empty or non-numeric entry, or one out of range, fails validation instead of throwing.
+        bool isValid = false;
+        try
+        {
+            decimal num = Conversions.ToDecimal(value);
+            isValid = decimal.Compare(num, Value) <= 0;
+        }
+        catch (Exception)
+        {
+        }
+        return new ValidationResult(isValid, $"{Title} is greater than {Value}");
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -54,8 +55,16 @@ public class DoubleGreaterThan : ValidationRule
     [DebuggerStepThrough]
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
-        // A non-numeric entry throws here rather than failing validation.
-        double num = Conversions.ToDouble(value);
-        return new ValidationResult(num >= Value, $"{Title} is less than {Value}");
+        // An empty or non-numeric entry fails validation instead of throwing.
+        bool isValid = false;
+        try
+        {
+            double num = Conversions.ToDouble(value);
+            isValid = num >= Value;
+        }
+        catch (Exception)
+        {
+        }
+        return new ValidationResult(isValid, $"{Title} is less than {Value}");
     }
 }

@@ -68,9 +68,9 @@ namespace Melriria.WPF.Controls.Form
             // value into its string form.
             object vData = "" + value;
 
-            // Only as many trailing characters as the shorter string holds are compared. For input
-            // "report.PDF" and Value ".pdf", Length is 4.
-            int Length = Math.Min(Strings.Len(vData), Strings.Len(Value));
+            // As many trailing characters as Value holds are compared, so an entry shorter than
+            // Value, or empty, fails. For input "report.PDF" and Value ".pdf", Length is 4.
+            int Length = Strings.Len(Value);
 
             // The true argument ignores case, so ".PDF" matches ".pdf" and the rule passes.
             return new ValidationResult((string.Compare(Strings.Right(Conversions.ToString(vData), Length), Strings.Right(Value, Length), true) == 0), string.Format("{0} does not end with '{1}'.", Title, Value));

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -54,10 +55,17 @@ public class Int64GreaterThan : ValidationRule
     [DebuggerStepThrough]
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
-        // Entries that are non-numeric or outside the long range throw here rather than failing
-        // validation.
-        long num = Conversions.ToLong(value);
-        return new ValidationResult(num >= Value,
+        // An empty or non-numeric entry, or one out of range, fails validation instead of throwing.
+        bool isValid = false;
+        try
+        {
+            long num = Conversions.ToLong(value);
+            isValid = num >= Value;
+        }
+        catch (Exception)
+        {
+        }
+        return new ValidationResult(isValid,
             $"{Title} is less than {Value}");
     }
 }

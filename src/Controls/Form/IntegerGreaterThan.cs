@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -54,9 +55,17 @@ public class IntegerGreaterThan : ValidationRule
     [DebuggerStepThrough]
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
-        // Fractions are rounded before the comparison, so 9.6 becomes 10. Entries outside the int
-        // range throw.
-        int num = Conversions.ToInteger(value);
-        return new ValidationResult(num >= Value, $"{Title} is less than {Value}");
+        // Fractions are rounded before the comparison, so 9.6 becomes 10. An empty or non-numeric
+        // entry, or one outside the int range, fails validation.
+        bool isValid = false;
+        try
+        {
+            int num = Conversions.ToInteger(value);
+            isValid = num >= Value;
+        }
+        catch (Exception)
+        {
+        }
+        return new ValidationResult(isValid, $"{Title} is less than {Value}");
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -54,9 +55,17 @@ public class IntegerLessThan : ValidationRule
     [DebuggerStepThrough]
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
-        // Fractions are rounded before the comparison, so 10.4 becomes 10 and passes a limit of
-        // 10. Entries outside the int range throw.
-        int num = Conversions.ToInteger(value);
-        return new ValidationResult(num <= Value, $"{Title} is greater than {Value}");
+        // Fractions are rounded before the comparison, so 10.4 becomes 10 and passes a limit of 10.
+        // An empty or non-numeric entry, or one outside the int range, fails validation.
+        bool isValid = false;
+        try
+        {
+            int num = Conversions.ToInteger(value);
+            isValid = num <= Value;
+        }
+        catch (Exception)
+        {
+        }
+        return new ValidationResult(isValid, $"{Title} is greater than {Value}");
     }
 }

@@ -56,10 +56,18 @@ namespace Melriria.WPF.Controls.Form
 
         public override ValidationResult Validate(object? value, CultureInfo? cultureInfo)
         {
-            // Conversions.ToLong throws on text it cannot read as a number, so an empty or
-            // non-numeric entry makes Validate throw rather than return a failed result.
-            long v = Conversions.ToLong(value);
-            return new ValidationResult(v >= Value, $"{Title} is less than {Value}");
+            // An empty or non-numeric entry, or one out of range, fails validation instead of
+            // throwing.
+            bool isValid = false;
+            try
+            {
+                long v = Conversions.ToLong(value);
+                isValid = v >= Value;
+            }
+            catch (Exception)
+            {
+            }
+            return new ValidationResult(isValid, $"{Title} is less than {Value}");
         }
     }
 
@@ -108,8 +116,18 @@ namespace Melriria.WPF.Controls.Form
 
         public override ValidationResult Validate(object? value, CultureInfo? cultureInfo)
         {
-            long v = Conversions.ToLong(value);
-            return new ValidationResult(v <= Value, $"{Title} is greater than {Value}");
+            // An empty or non-numeric entry, or one out of range, fails validation instead of
+            // throwing.
+            bool isValid = false;
+            try
+            {
+                long v = Conversions.ToLong(value);
+                isValid = v <= Value;
+            }
+            catch (Exception)
+            {
+            }
+            return new ValidationResult(isValid, $"{Title} is greater than {Value}");
         }
     }
 
@@ -221,9 +239,17 @@ namespace Melriria.WPF.Controls.Form
 
         public override ValidationResult Validate(object? value, CultureInfo? cultureInfo)
         {
-            // ToSingle throws on empty or non-numeric text, as the long variant does.
-            float v = Conversions.ToSingle(value);
-            return new ValidationResult(v >= Value, $"{Title} is less than {Value}");
+            // An empty or non-numeric entry fails validation instead of throwing.
+            bool isValid = false;
+            try
+            {
+                float v = Conversions.ToSingle(value);
+                isValid = v >= Value;
+            }
+            catch (Exception)
+            {
+            }
+            return new ValidationResult(isValid, $"{Title} is less than {Value}");
         }
     }
 
@@ -269,8 +295,17 @@ namespace Melriria.WPF.Controls.Form
 
         public override ValidationResult Validate(object? value, CultureInfo? cultureInfo)
         {
-            float v = Conversions.ToSingle(value);
-            return new ValidationResult(v <= Value, $"{Title} is greater than {Value}");
+            // An empty or non-numeric entry fails validation instead of throwing.
+            bool isValid = false;
+            try
+            {
+                float v = Conversions.ToSingle(value);
+                isValid = v <= Value;
+            }
+            catch (Exception)
+            {
+            }
+            return new ValidationResult(isValid, $"{Title} is greater than {Value}");
         }
     }
 
@@ -479,9 +514,9 @@ namespace Melriria.WPF.Controls.Form
         public override ValidationResult Validate(object? value, CultureInfo? cultureInfo)
         {
             // Concatenating with "" turns a null value into an empty string, so the length and
-            // Left calls never see null.
+            // Left calls never see null. An entry shorter than Value, or empty, fails.
             var obj = Operators.ConcatenateObject("", RuntimeHelpers.GetObjectValue(value));
-            int length = Math.Min(Strings.Len(RuntimeHelpers.GetObjectValue(obj)), Strings.Len(Value));
+            int length = Strings.Len(Value);
             return new ValidationResult(string.Compare(Strings.Left(Conversions.ToString(obj), length), Strings.Left(Value, length), true) == 0, $"{Title} does not start with '{Value}'.");
         }
     }
