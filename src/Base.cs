@@ -433,10 +433,11 @@ namespace Melriria.WPF
                                             // left out.
                                             if (temp_method.GetParameters().Length == _parameters)
                                             {
-                                                // The dictionary ignores case, so two public methods
-                                                // with the same name and parameter count, or names
-                                                // differing only in case, make Add throw.
-                                                _names.Add(temp_method.Name, temp_method);
+                                                // The dictionary ignores case, so of two public
+                                                // methods with the same name and parameter count,
+                                                // or names differing only in case, the first is kept.
+                                                if (!_names.ContainsKey(temp_method.Name))
+                                                    _names.Add(temp_method.Name, temp_method);
                                             }
                                         }
 

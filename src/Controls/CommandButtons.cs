@@ -309,7 +309,7 @@ public abstract class StackBase<T> : WrapPanel where T : DynamicCommandBase, new
                 foreach (string bn in _buttons.Split(","))
                 {
                     // local refcuse
-                    string work = bn;
+                    string work = bn.Trim();
                     // default marker
                     var isDefault = false;
                     // cancel marker
@@ -325,12 +325,11 @@ public abstract class StackBase<T> : WrapPanel where T : DynamicCommandBase, new
                     {
                         // see if we should be default or cancel or repeat
                         var scanning = true;
-                        while (scanning)
+                        while (scanning && work.Length > 0)
                         {
-                            // The loop only ends on a character that is not a marker, so an entry
-                            // made only of markers (for example "+" or " *") runs past its end and
-                            // work[0] throws IndexOutOfRangeException; leading spaces are not
-                            // trimmed before scanning, so " +Ok" is not read as a default button.
+                            // The loop ends on a character that is not a marker or at the end of
+                            // an entry made only of markers; the entry is trimmed first, so " +Ok"
+                            // is read as a default button.
                             switch (work[0])
                             {
                                 case '+':

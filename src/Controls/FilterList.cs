@@ -500,10 +500,10 @@ namespace Melriria.WPF.Controls
         private void _list_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // send select event
-            if (SelectMode != FilterSelect.OnSelect)
+            if (SelectMode == FilterSelect.OnSelect)
             {
-                // Every mode except OnSelect reports selection changes, including those made with
-                // the keys in the filter box.
+                // Only OnSelect reports selection changes, including those made with the keys in
+                // the filter box.
                 SelectedEventHandler ev = SelectedEvent;
                 if (ev != null)
                     ev(this, _list.SelectedItem);

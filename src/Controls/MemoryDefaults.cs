@@ -31,10 +31,9 @@ namespace Melriria.WPF.Controls
 		/// </summary>
 		public MemoryDefaults()
 		{
-			// Keys compare ignoring case under the culture current when this object is built, so
-			// "form.titleheight" finds "Form.TitleHeight". Adding two keys that differ only by
-			// case throws.
-			_item = new(StringComparer.CurrentCultureIgnoreCase);
+			// Keys compare ignoring case, whatever the culture, so "form.titleheight" finds
+			// "Form.TitleHeight". Adding two keys that differ only by case throws.
+			_item = new(StringComparer.OrdinalIgnoreCase);
 
 			// Form
 			_item.Add("Form.TitleHeight", new GridLength(40, GridUnitType.Pixel));

@@ -20,9 +20,9 @@ namespace Melriria.WPF.Controls
             {
                 CornerRadius v = v0;
                 if (v.BottomLeft == v.BottomRight && v.BottomLeft == v.TopLeft && v.BottomLeft == v.TopRight)
-                    return $"{v.TopLeft}";
+                    return FormattableString.Invariant($"{v.TopLeft}");
                 else
-                    return $"{v.TopLeft},{v.TopRight},{v.BottomRight},{v.BottomLeft}";
+                    return FormattableString.Invariant($"{v.TopLeft},{v.TopRight},{v.BottomRight},{v.BottomLeft}");
             }
             // Returning null for any other source or target type leaves the text empty rather than
             // throwing.
@@ -59,7 +59,7 @@ namespace Melriria.WPF.Controls
                     s = "A";
                 else
                 {
-                    s = Conversions.ToString(v.Value);
+                    s = v.Value.ToString(CultureInfo.InvariantCulture);
                     if (v.IsStar)
                         s += "*";
                 }
@@ -73,16 +73,16 @@ namespace Melriria.WPF.Controls
             if (value is string str && targetType == typeof(GridLength))
             {
                 var param1 = Strings.Trim(Conversions.ToString(value));
-                // Any text starting with "a" or "A" means Auto. Empty or blank text throws here,
-                // because indexing [0] on an empty string throws.
-                if (Operators.CompareString(Conversions.ToString(param1.ToLower()[0]), "a", false) == 0)
+                // Any text starting with "a" or "A" means Auto. Empty or blank text gives a pixel
+                // length of 0.
+                if (Operators.CompareString(Strings.Left(param1, 1).ToLower(), "a", false) == 0)
                     return new GridLength(1.0, GridUnitType.Auto);
                 else if (Operators.CompareString(Strings.Right(param1, 1), "*", false) == 0)
                 {
-                    // The trailing "*" is removed before parsing, so "*" alone becomes a star of
-                    // 0, not 1.
+                    // The trailing "*" is removed before parsing, and "*" alone becomes a star of
+                    // 1.
                     param1 = Strings.Mid(param1, 1, param1.Length - 1);
-                    return new GridLength(Conversion.Val(param1), GridUnitType.Star);
+                    return new GridLength(param1.Length == 0 ? 1.0 : Conversion.Val(param1), GridUnitType.Star);
                 }
                 else
                     return new GridLength(Conversion.Val(param1), GridUnitType.Pixel);
@@ -105,11 +105,11 @@ namespace Melriria.WPF.Controls
                 // One number means all sides are equal and two numbers mean left/right and
                 // top/bottom, which matches the two-part form read back by ConvertBack.
                 if (v.Left == v.Top && v.Left == v.Right && v.Left == v.Bottom)
-                    return $"{v.Left}";
+                    return FormattableString.Invariant($"{v.Left}");
                 else if (v.Left == v.Right && v.Top == v.Bottom)
-                    return $"{v.Left},{v.Top}";
+                    return FormattableString.Invariant($"{v.Left},{v.Top}");
                 else
-                    return $"{v.Left},{v.Top},{v.Right},{v.Bottom}";
+                    return FormattableString.Invariant($"{v.Left},{v.Top},{v.Right},{v.Bottom}");
             }
             else
                 throw new InvalidCastException();

@@ -125,7 +125,8 @@ namespace Melriria.WPF.Controls
 		}
 
 		/// <summary>
-		/// A missing attribute returns NaN; a value that is not a number makes Convert throw.
+		/// A missing attribute returns NaN; a value that is not a number makes Convert throw. The
+		/// number is read with invariant rules, as XML writes it.
 		/// </summary>
 		public static double GetNAtr(this XmlElement root, string attributeName)
 		{
@@ -133,7 +134,7 @@ namespace Melriria.WPF.Controls
 			if (temp == null)
 				return double.NaN;
 			else
-				return Convert.ToDouble(Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(temp, null, "Value", new object[] { }, null, null, null));
+				return Convert.ToDouble(Microsoft.VisualBasic.CompilerServices.NewLateBinding.LateGet(temp, null, "Value", new object[] { }, null, null, null), System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>

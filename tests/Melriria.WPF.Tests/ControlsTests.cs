@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using Melriria.WPF.Controls;
@@ -29,6 +30,17 @@ public class ControlsTests
 
         Assert.Equal(("main", 12.5, true), (root.GetAtr("name"), root.GetNAtr("width"), root.GetBAtr("isopen")));
         Assert.Equal((string.Empty, double.NaN, false), (root.GetAtr("title"), root.GetNAtr("height"), root.GetBAtr("isselected")));
+
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(12.5, root.GetNAtr("width"));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
