@@ -40,6 +40,8 @@ public class ComboBoxColumnFactory : BaseColumnFactory
         if (form.ShowTooltips)
             control.ToolTip = Header;
         control.IsReadOnly = IsReadonly || form.IsReadOnly;
+        // IsReadOnly does not stop a drop-down that is not editable, so it is disabled as well.
+        control.IsEnabled = !control.IsReadOnly;
         var binding = new Binding();
 
         if ((StyleName ?? "") != string.Empty)

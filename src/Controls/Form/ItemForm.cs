@@ -155,7 +155,7 @@ namespace Melriria.WPF.Controls.Form
         _title = value;
         if (changed)
         {
-          MakeForm(false);
+          MakeForm(true);
         }
       }
     }
@@ -171,7 +171,7 @@ namespace Melriria.WPF.Controls.Form
         if (value != _isReadonly)
         {
           _isReadonly = value;
-          MakeForm(false);
+          MakeForm(true);
         }
       }
     }
@@ -203,7 +203,7 @@ namespace Melriria.WPF.Controls.Form
         if (value != _lineSpacing)
         {
           _lineSpacing = value;
-          MakeForm(false);
+          MakeForm(true);
         }
       }
     }
@@ -418,7 +418,7 @@ namespace Melriria.WPF.Controls.Form
         if (value != _columnMaker)
         {
           _columnMaker = value;
-          MakeForm(false);
+          MakeForm(true);
         }
       }
     }
@@ -434,7 +434,7 @@ namespace Melriria.WPF.Controls.Form
         if (value != _headerMaker)
         {
           _headerMaker = value;
-          MakeForm(false);
+          MakeForm(true);
         }
       }
     }
@@ -464,7 +464,7 @@ namespace Melriria.WPF.Controls.Form
           if (replaced) _formMaker = (IMakeForm)defaultFormMakerType;
         }
 
-        if (replaced) MakeForm(false);
+        if (replaced) MakeForm(true);
       }
     }
 
@@ -479,7 +479,7 @@ namespace Melriria.WPF.Controls.Form
         if (value != _commandSource)
         {
           _commandSource = value;
-          MakeForm(false);
+          MakeForm(true);
         }
       }
     }
@@ -556,7 +556,7 @@ namespace Melriria.WPF.Controls.Form
     {
       // The column names cache is dropped whenever the column set changes.
       _columnNames.Clear();
-      MakeForm(false);
+      MakeForm(true);
     }
 
     public void FindFirstControl()

@@ -44,9 +44,13 @@ namespace Melriria.WPF.Controls.Form
     }
 
     /// <summary>
-    /// The owner type is registered as ItemForm, not ItemsForm.
+    /// The owner type is registered as ItemForm, not ItemsForm. A value set by a binding or a style
+    /// passes through the ItemsSource setter, so the view and manager are set up for it too.
     /// </summary>
-    public static DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ItemForm));
+    public static DependencyProperty ItemsSourceProperty = DependencyProperty.Register(nameof(ItemsSource), typeof(object), typeof(ItemForm),
+      new PropertyMetadata(null, (d, e) => { if (d is ItemsForm form && !form._settingItemsSource) form.ItemsSource = e.NewValue; }));
+
+    private bool _settingItemsSource;
 
     public ItemsForm()
     {
@@ -91,7 +95,9 @@ namespace Melriria.WPF.Controls.Form
           _view.CurrentChanged -= view_CurrentChanged;
         }
 
+        _settingItemsSource = true;
         SetValue(ItemsSourceProperty, value);
+        _settingItemsSource = false;
         if (value is null)
         {
           _view = null;

@@ -139,8 +139,10 @@ namespace Melriria.WPF.Controls.Form
             // Default to left aligned.
             ctl.HorizontalAlignment = HorizontalAlignment.Left;
 
-            // Set orientation.
-            ctl.SetValue(StackPanel.OrientationProperty, Orientation);
+            // Set orientation on the items panel, a virtualizing stack panel as the list box's own.
+            var panel = new FrameworkElementFactory(typeof(VirtualizingStackPanel));
+            panel.SetValue(VirtualizingStackPanel.OrientationProperty, Orientation);
+            ctl.ItemsPanel = new ItemsPanelTemplate(panel);
 
             // Define binding to path.
             Binding lBinding = new Binding();

@@ -232,6 +232,7 @@ namespace Melriria.WPF.Controls.Form
             {
                // Every line except the first, and the first after a separator, gets a LineSpacing
                // row in front of it.
+               bool spaced = !noHeader;
                if (noHeader)
                {
                   noHeader = false;
@@ -267,6 +268,10 @@ namespace Melriria.WPF.Controls.Form
                      {
                         AddCommandStack(grid, d, ref currentRow);
                      }
+                     else
+                     {
+                        currentRow += 1;
+                     }
                   }
                   else if (d.Original[0] == '_')
                   {
@@ -274,7 +279,13 @@ namespace Melriria.WPF.Controls.Form
                   }
                   else if (d.Original[0] == '-')
                   {
-                     // Row separator
+                     // Row separator. On the first line or after another separator no spacing
+                     // row stands before it, so an empty row is added for the separator to take.
+                     if (!spaced)
+                     {
+                        grid.RowDefinitions.Add(new RowDefinition());
+                        currentRow += 1;
+                     }
                      noHeader = true;
                      AddSeparator(grid, ref currentRow);
                   }
@@ -323,10 +334,9 @@ namespace Melriria.WPF.Controls.Form
                         // Further columns populated with the other controls referenced on this line
                         int col = 1;
                         Grid cGrid = grid;
-                        // The condition counts parsed lines, not fields on this line. When the
-                        // form has more than one line, the controls go into a nested grid placed
-                        // in column 1.
-                        if (lList.Count > 1)
+                        // When the form has more than one line, or this line more than one
+                        // field, the controls go into a nested grid placed in column 1.
+                        if (lList.Count > 1 || l.Count > 1)
                         {
                            //    ' bizzare - have to add a one column table if more than one control
                            //    ' on a row to get them to line up

@@ -100,6 +100,7 @@ namespace Melriria.WPF.Controls.Form
 			textBlock.Inlines.Add(title);
 			System.Windows.Controls.Label label = new System.Windows.Controls.Label();
 			label.Padding = this.Padding;
+			label.Margin = this.Margin;
 			// The label takes the field's height so that heading and control line up.
 			label.Height = height;
 			label.Background = this.Background;

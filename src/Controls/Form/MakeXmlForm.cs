@@ -186,9 +186,11 @@ namespace Melriria.WPF.Controls.Form
 					enumerator = root.ChildNodes.GetEnumerator();
 					while (enumerator.MoveNext())
 					{
-						// The cast assumes every child node is an element; comment or text nodes
-						// throw InvalidCastException here.
-						XmlElement xmlElement = (XmlElement)enumerator.Current;
+						// Only element nodes are laid out; comment and text nodes are skipped.
+						if (enumerator.Current is not XmlElement xmlElement)
+						{
+							continue;
+						}
 						int num = 0;
 						int num2 = 0;
 						GridLength size;
@@ -241,7 +243,7 @@ namespace Melriria.WPF.Controls.Form
 		/// <summary>
 		/// A trailing "a" means Auto and "*" means Star, and anything else is read as pixels. For
 		/// example, "2*" gives Star 2, "120" gives 120 pixels and a blank value uses the default.
-		/// Val stops at the first non-numeric character, so "*" alone gives Star 0.
+		/// Val stops at the first non-numeric character, and "*" alone gives Star 1.
 		/// </summary>
 		private GridLength GetSize(XmlElement root, string attributeName, string defaultValue)
 		{
@@ -263,7 +265,7 @@ namespace Melriria.WPF.Controls.Form
 				if (Operators.CompareString(a, "*", false) == 0)
 				{
 					type = GridUnitType.Star;
-					value = Conversion.Val(Strings.Left(text2, checked(text2.Length - 1)));
+					value = text2.Length == 1 ? 1.0 : Conversion.Val(Strings.Left(text2, checked(text2.Length - 1)));
 				}
 				else
 				{

@@ -72,7 +72,9 @@ namespace Melriria.WPF.Controls.Form
             {
                 throw(new MissingMemberException("NewItem is required"));
             }
-            ((Microsoft.VisualBasic.Collection)Items).Add(newitem);
+            // The view adds the item to its source and commits it, as an editable view does.
+            ((IEditableCollectionViewAddNewItem)Items).AddNewItem(newitem);
+            ((IEditableCollectionView)Items).CommitNew();
             return(newitem);
 
 
@@ -81,7 +83,7 @@ namespace Melriria.WPF.Controls.Form
         {
             if (CanDelete)
             {
-                ((Microsoft.VisualBasic.Collection)Items).Remove((int)index);
+                ((IEditableCollectionView)Items).RemoveAt(index);
             }
             return;
         }

@@ -46,8 +46,9 @@ namespace Melriria.WPF.Controls.Form
             Items = items;
 
             // Created once, so the view stays tied to this table even if Items is reassigned
-            // later.
-            _view = CollectionViewSource.GetDefaultView(((DataTable)items).Rows);
+            // later. It is built over the table's default view, whose change notices keep the
+            // bound controls in step with Add and Delete.
+            _view = CollectionViewSource.GetDefaultView(((DataTable)items).DefaultView);
 
             return;
         }

@@ -53,7 +53,7 @@ namespace Melriria.WPF.Controls.Form
             // Needs a public parameterless constructor on the element type, otherwise Activator
             // throws.
             if (item == null) item = Activator.CreateInstance(Items.GetType().GenericTypeArguments[0]);
-            if (Items.GetType().GetMember("Add") == null) throw new MemberAccessException("Missing Add method");
+            if (Items.GetType().GetMember("Add").Length == 0) throw new MemberAccessException("Missing Add method");
             ((dynamic)Items).Add((dynamic)item);
             return item;
         }
@@ -63,7 +63,7 @@ namespace Melriria.WPF.Controls.Form
             // An empty view means nothing to remove, so the call returns without touching the
             // list.
             if (View().IsEmpty) return;
-            if (Items.GetType().GetMember("RemoveAt") == null) throw new MemberAccessException("Missing RemoveAt method");
+            if (Items.GetType().GetMember("RemoveAt").Length == 0) throw new MemberAccessException("Missing RemoveAt method");
             ((dynamic)Items).RemoveAt(index);
         }
 
