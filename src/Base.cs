@@ -403,13 +403,13 @@ namespace Melriria.WPF
                     {
                         // GetMethods returns public instance and static methods, inherited ones
                         // included.
-                        System.Reflection.MethodInfo[] m = _commandSource.GetType().GetMethods();
-                        for (int index = 0; index < m.Length; index += 1)
+                        System.Reflection.MethodInfo[] methods = _commandSource.GetType().GetMethods();
+                        for (int index = 0; index < methods.Length; index += 1)
                         {
-                            System.Reflection.MethodInfo temp_method = m[index];
+                            System.Reflection.MethodInfo method = methods[index];
                             // These are the object members every source inherits; listing them
                             // keeps them out of the command names.
-                            switch (temp_method.Name ?? "")
+                            switch (method.Name ?? "")
                             {
                                 case "get_Name":
                                 case "set_Name":
@@ -426,18 +426,18 @@ namespace Melriria.WPF
                                         // Property accessors are skipped by their "get_" or "set_"
                                         // prefix, compared case-sensitively; Left returns the
                                         // whole name when it is shorter than 4 characters.
-                                        if (Operators.CompareString(Strings.Left(temp_method.Name, 4), "get_", false) != 0 && Operators.CompareString(Strings.Left(temp_method.Name, 4), "set_", false) != 0)
+                                        if (Operators.CompareString(Strings.Left(method.Name, 4), "get_", false) != 0 && Operators.CompareString(Strings.Left(method.Name, 4), "set_", false) != 0)
                                         {
                                             // Only methods taking exactly _parameters arguments
                                             // become commands, so overloads with other counts are
                                             // left out.
-                                            if (temp_method.GetParameters().Length == _parameters)
+                                            if (method.GetParameters().Length == _parameters)
                                             {
                                                 // The dictionary ignores case, so of two public
                                                 // methods with the same name and parameter count,
                                                 // or names differing only in case, the first is kept.
-                                                if (!_names.ContainsKey(temp_method.Name))
-                                                    _names.Add(temp_method.Name, temp_method);
+                                                if (!_names.ContainsKey(method.Name))
+                                                    _names.Add(method.Name, method);
                                             }
                                         }
 

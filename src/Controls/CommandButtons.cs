@@ -43,9 +43,9 @@ public class SimpleButton : IMakeButton
         // Only a non-repeat button reaches this cast, so it is always a Button.
         if (!isRepeat)
         {
-            var zbutton = (Button)button;
-            zbutton.IsDefault = isDefault;
-            zbutton.IsCancel = isCancel;
+            var b = (Button)button;
+            b.IsDefault = isDefault;
+            b.IsCancel = isCancel;
         }
         return button;
     }

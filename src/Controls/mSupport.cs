@@ -82,33 +82,33 @@ namespace Melriria.WPF.Controls
 		/// </summary>
 		public static string CamelToName(this string value)
 		{
-			var underscore = new List<char>();
-			underscore.AddRange(value.ToCharArray());
-			if (underscore.Count > 0)
+			var chars = new List<char>();
+			chars.AddRange(value.ToCharArray());
+			if (chars.Count > 0)
 			{
-				underscore[0] = char.ToUpper(underscore[0]);
+				chars[0] = char.ToUpper(chars[0]);
 			}
 			// Walks backwards so an inserted space does not shift the characters still to be
 			// checked.
-			for (var i = underscore.Count - 1; i >= 1; i -= 1)
+			for (var i = chars.Count - 1; i >= 1; i -= 1)
 			{
 				// Digits and spaces equal both their upper and lower forms, so "a1" also gets a
 				// space before the "1".
-				if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(underscore[i]), "_", false) == 0)
+				if (Microsoft.VisualBasic.CompilerServices.Operators.CompareString(Microsoft.VisualBasic.CompilerServices.Conversions.ToString(chars[i]), "_", false) == 0)
 				{
-					underscore[i] = ' ';
+					chars[i] = ' ';
 				}
-				else if (underscore[i] == char.ToUpper(underscore[i]) & underscore[i - 1] == char.ToLower(underscore[i - 1]) & underscore[i - 1] != '_')
+				else if (chars[i] == char.ToUpper(chars[i]) & chars[i - 1] == char.ToLower(chars[i - 1]) & chars[i - 1] != '_')
 				{
-					underscore.Insert(i, ' ');
+					chars.Insert(i, ' ');
 				}
 			}
 
-			StringBuilder n = new StringBuilder();
-			foreach(char c in underscore){
-				n.Append(c);
+			StringBuilder name = new StringBuilder();
+			foreach(char c in chars){
+				name.Append(c);
 			}
-			return n.ToString();
+			return name.ToString();
 		}
 
 

@@ -69,11 +69,11 @@ namespace Melriria.WPF.Controls.Form
             object vData = "" + value;
 
             // As many trailing characters as Value holds are compared, so an entry shorter than
-            // Value, or empty, fails. For input "report.PDF" and Value ".pdf", Length is 4.
-            int Length = Strings.Len(Value);
+            // Value, or empty, fails. For input "report.PDF" and Value ".pdf", length is 4.
+            int length = Strings.Len(Value);
 
             // The true argument ignores case, so ".PDF" matches ".pdf" and the rule passes.
-            return new ValidationResult((string.Compare(Strings.Right(Conversions.ToString(vData), Length), Strings.Right(Value, Length), true) == 0), string.Format("{0} does not end with '{1}'.", Title, Value));
+            return new ValidationResult((string.Compare(Strings.Right(Conversions.ToString(vData), length), Strings.Right(Value, length), true) == 0), string.Format("{0} does not end with '{1}'.", Title, Value));
         }
         #endregion
     }

@@ -72,33 +72,30 @@ public class MakeCsvColumns : IMakeColumns, IMapColumns
   /// </summary>
   public void Create(ItemForm @base, ObservableCollection<BaseColumnFactory> columns)
   {
-    object data_type_part0 = @base.DataContext;
+    object dataContext = @base.DataContext;
     columns.Clear();
-    string data_type_part1 = FieldList;
     // An empty FieldList splits into one empty token, which the empty-name check below skips, so
     // no columns are added.
-    string[] data_type_part2 = Strings.Split(data_type_part1, ",", -1, CompareMethod.Binary);
+    string[] fields = Strings.Split(FieldList, ",", -1, CompareMethod.Binary);
     // Case-insensitive set, so list entries match column names regardless of case.
-    HashSet<string> data_type_part3_list = new HashSet<string>(StringComparer.CurrentCultureIgnoreCase);
+    HashSet<string> columnNames = new HashSet<string>(StringComparer.CurrentCultureIgnoreCase);
     foreach (string item in @base.ColumnNames)
     {
-      string col_name_normalize = item;
-      data_type_part3_list.Add(col_name_normalize);
+      columnNames.Add(item);
     }
-    string[] flist_token = data_type_part2;
-    int flist_ndx = 0;
-    while (flist_ndx < flist_token.Length)
+    int index = 0;
+    while (index < fields.Length)
     {
-      string fname_raw = Strings.Trim(flist_token[flist_ndx]);
-      string fn = fname_raw;
-      string n = fname_raw;
+      string field = Strings.Trim(fields[index]);
+      string fn = field;
+      string n = field;
       // "Qty=Quantity" gives fn "Qty" and n "Quantity"; only the first two parts are used, so
       // "a=b=c" maps a to b.
-      string[] array = Strings.Split(fname_raw, "=", -1, CompareMethod.Binary);
-      if (array.Length > 1)
+      string[] parts = Strings.Split(field, "=", -1, CompareMethod.Binary);
+      if (parts.Length > 1)
       {
-        fn = Strings.Trim(array[0]);
-        n = Strings.Trim(array[1]);
+        fn = Strings.Trim(parts[0]);
+        n = Strings.Trim(parts[1]);
       }
       // Square brackets are stripped from the column name only, so "[Unit Price]" matches column
       // "Unit Price" while fn keeps what was written.
@@ -107,29 +104,29 @@ public class MakeCsvColumns : IMakeColumns, IMapColumns
         n = Strings.Replace(Strings.Replace(n, "[", string.Empty), "]", string.Empty);
       }
       // Unknown or blank names are skipped silently; a name listed twice yields two fields.
-      if (Operators.CompareString(n, string.Empty, false) != 0 && data_type_part3_list.Contains(n))
+      if (Operators.CompareString(n, string.Empty, false) != 0 && columnNames.Contains(n))
       {
         // The type is looked up by the column name n, never by fn.
-        object data_type_part4 = @base.get_Type(n);
+        object type = @base.get_Type(n);
         // A per-column override wins over the type mapping.
         if (_columnMapperExceptions.ContainsKey(n))
         {
-          columns.Add((BaseColumnFactory)(object)_columnMapperExceptions[n](data_type_part0, fn, n));
+          columns.Add((BaseColumnFactory)_columnMapperExceptions[n](dataContext, fn, n));
         }
-        else if (_columnMapper.ContainsKey((Type)data_type_part4))
+        else if (_columnMapper.ContainsKey((Type)type))
         {
           // Unlike MakeSimpleColumns there is no null check here; the Type cast and lookup expect
           // get_Type to return a type for every listed column.
-          columns.Add((BaseColumnFactory)(object)_columnMapper[(Type)data_type_part4](data_type_part0, fn, n));
+          columns.Add((BaseColumnFactory)_columnMapper[(Type)type](dataContext, fn, n));
         }
         else
         {
           // Types with no mapping are edited as plain strings.
-          columns.Add((BaseColumnFactory)(object)_columnMapper[typeof(string)](data_type_part0, fn, n));
+          columns.Add((BaseColumnFactory)_columnMapper[typeof(string)](dataContext, fn, n));
         }
       }
       // Checked, so the index can never wrap around silently.
-      checked { flist_ndx++; }
+      checked { index++; }
     }
   }
 }

@@ -63,30 +63,30 @@ public class MakeSimpleColumns : IMakeColumns, IMapColumns
 	/// </summary>
 	public void Create(ItemForm @base, ObservableCollection<BaseColumnFactory> columns)
 	{
-		object data_type_part0 = @base.DataContext;
+		object dataContext = @base.DataContext;
 		columns.Clear();
-		List<string> data_type_part1 = new List<string>();
+		List<string> names = new List<string>();
 		// Copies the names first so the loop does not enumerate @base.ColumnNames while columns is
 		// being changed.
-		data_type_part1.AddRange(@base.ColumnNames);
-		foreach (string current in data_type_part1)
+		names.AddRange(@base.ColumnNames);
+		foreach (string current in names)
 		{
-			object data_type_part2 = @base.get_Type(current);
+			object type = @base.get_Type(current);
 			// A per-column override is tried before the type mapping, so it applies even when the
 			// type is unknown.
 			if (_columnMapperExceptions.ContainsKey(current))
 			{
-				columns.Add((BaseColumnFactory)(object)_columnMapperExceptions[current](data_type_part0, current, current));
+				columns.Add((BaseColumnFactory)_columnMapperExceptions[current](dataContext, current, current));
 			}
-			else if (data_type_part2 != null && _columnMapper.ContainsKey((Type)data_type_part2))
+			else if (type != null && _columnMapper.ContainsKey((Type)type))
 			{
-				columns.Add((BaseColumnFactory)(object)_columnMapper[(Type)data_type_part2](data_type_part0, current, current));
+				columns.Add((BaseColumnFactory)_columnMapper[(Type)type](dataContext, current, current));
 			}
 			else
 			{
 				// Any unmapped or unknown type gets the string editor, so every column always
 				// yields a field.
-				columns.Add((BaseColumnFactory)(object)_columnMapper[typeof(string)](data_type_part0, current, current));
+				columns.Add((BaseColumnFactory)_columnMapper[typeof(string)](dataContext, current, current));
 			}
 		}
 	}

@@ -82,10 +82,10 @@ namespace Melriria.WPF.Controls.Form
         /// </summary>
         public Type get_Type(string columnName)
         {
-            var osr = mSupport.GetDynamicMember(_dataContext, columnName);
-            if (osr is not null)
+            var value = mSupport.GetDynamicMember(_dataContext, columnName);
+            if (value is not null)
             {
-                return (osr.GetType());
+                return (value.GetType());
             }
             else
             {

@@ -19,7 +19,7 @@ namespace Melriria.WPF.Data.List
 		{
 			_list = list;
 			_sort = sort;
-			_index = new int[_sort.Count() - 1 + 1];
+			_index = new int[_sort.Count()];
 			for (int i = 0, loopTo = _sort.Count() - 1; i <= loopTo; i++)
 			{
 				_index[i] = _list.Columns[_sort.ElementAtOrDefault(i).Name];
@@ -38,16 +38,16 @@ namespace Melriria.WPF.Data.List
 				var val1 = (System.IComparable)a.get_CurrentValue(_index[i]);
 				var val2 = (System.IComparable)b.get_CurrentValue(_index[i]);
 
-				int flag = System.Collections.Comparer.Default.Compare(val1, val2);
-				if (flag != 0)
+				int comparison = System.Collections.Comparer.Default.Compare(val1, val2);
+				if (comparison != 0)
 				{
 					if (_sort.ElementAtOrDefault(i).Ascending)
 					{
-						result = flag;
+						result = comparison;
 					}
 					else
 					{
-						result = -flag;
+						result = -comparison;
 					}
 
 					return result;

@@ -133,11 +133,11 @@ namespace Melriria.WPF.Data.List
 
             for (int i = 0; i <= _rows.Count - 1; i++)
             {
-                object Row = _rows[i];
+                object row = _rows[i];
 
-                if (_filter((Row)Row))
+                if (_filter((Row)row))
                 {
-                    _filtered.Add((Row)Row);
+                    _filtered.Add((Row)row);
                     _filteredIndex.Add(i);
                 }
             }
@@ -229,13 +229,13 @@ namespace Melriria.WPF.Data.List
             // The index is a visible position. It is mapped to the position in the full list
             // before anything is removed.
             int i = _filteredIndex[index];
-            object Row = _rows[i];
+            object row = _rows[i];
 
             // The row is kept in the deleted list so a handler can still see it and Rollback can
             // restore it. It is dropped from dirty and added so it is not saved twice.
-            _deleted.Add((Row)Row);
-            _dirty.Remove((Row)Row);
-            _added.Remove((Row)Row);
+            _deleted.Add((Row)row);
+            _dirty.Remove((Row)row);
+            _added.Remove((Row)row);
 
             _rows.RemoveAt(i);
             _filtered.RemoveAt(index);
@@ -261,49 +261,49 @@ namespace Melriria.WPF.Data.List
         /// </summary>
         public Row NewRow(bool addRow = true, bool isNew = true)
         {
-            var Row = new Row(_parent);
-            Row.IsNew = isNew;
+            var row = new Row(_parent);
+            row.IsNew = isNew;
 
             if (addRow)
             {
-                _rows.Add(Row);
-                _filtered.Add(Row);
+                _rows.Add(row);
+                _filtered.Add(row);
                 _filteredIndex.Add(_rows.Count - 1);
             }
 
-            _added.Add(Row);
+            _added.Add(row);
 
-            return Row;
+            return row;
         }
 
         public object NewRow(IEnumerable v, bool addRow = true, bool isNew = true)
         {
-            var Row = new Row(_parent, v);
-            Row.IsNew = isNew;
+            var row = new Row(_parent, v);
+            row.IsNew = isNew;
 
             if (addRow)
             {
-                _rows.Add(Row);
-                _filtered.Add(Row);
+                _rows.Add(row);
+                _filtered.Add(row);
                 _filteredIndex.Add(_rows.Count - 1);
             }
 
-            return Row;
+            return row;
         }
 
         public object NewRow(IDataReader v, bool addRow = true, bool isNew = true)
         {
-            var Row = new Row(_parent, v);
-            Row.IsNew = isNew;
+            var row = new Row(_parent, v);
+            row.IsNew = isNew;
 
             if (addRow)
             {
-                _rows.Add(Row);
-                _filtered.Add(Row);
+                _rows.Add(row);
+                _filtered.Add(row);
                 _filteredIndex.Add(_rows.Count - 1);
             }
 
-            return Row;
+            return row;
         }
 
         public void Add(Row row)
@@ -485,13 +485,13 @@ namespace Melriria.WPF.Data.List
         /// </summary>
         private void view_CurrentChanging(object sender, System.ComponentModel.CurrentChangingEventArgs e)
         {
-            Row Row = null;
+            Row row = null;
 
             if (view.CurrentPosition >= 0)
             {
                 try
                 {
-                    Row = view.GetItemAt(view.CurrentPosition) as Row;
+                    row = view.GetItemAt(view.CurrentPosition) as Row;
                 }
                 catch (Exception)
                 {
@@ -499,9 +499,9 @@ namespace Melriria.WPF.Data.List
                     return;
                 }
 
-                if (Row!=null)
+                if (row!=null)
                 {
-                    if (Row.IsDirty || Row.IsNew)
+                    if (row.IsDirty || row.IsNew)
                     {
                         if (SaveOnChange != SaveChange.OnRequest)
                         {
