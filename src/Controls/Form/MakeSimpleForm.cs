@@ -49,27 +49,27 @@ namespace Melriria.WPF.Controls.Form
 			// Checked arithmetic makes an overflow of the row counter throw instead of wrapping.
 			checked
 			{
-				Dictionary<string, System.Windows.FrameworkElement> dictionary = new Dictionary<string, System.Windows.FrameworkElement>(StringComparer.CurrentCultureIgnoreCase);
-				int num = 0;
-				List<CommandStack> list = new List<CommandStack>();
+				Dictionary<string, System.Windows.FrameworkElement> controls = new Dictionary<string, System.Windows.FrameworkElement>(StringComparer.CurrentCultureIgnoreCase);
+				int row = 0;
+				List<CommandStack> stacks = new List<CommandStack>();
 				// The container's Tag is replaced by a fresh command-stack list on every build, which
 				// the button bars below join.
-				@base.Container.Tag = list;
+				@base.Container.Tag = stacks;
 				@base.Container.Children.Clear();
 				@base.Container.ColumnDefinitions.Clear();
 				@base.Container.RowDefinitions.Clear();
 				// When there is no header maker the header column is zero pixels wide, and the
 				// heading step below is skipped.
-				double num2 = 0.0;
+				double headerWidth = 0.0;
 				if (@base.HeaderMaker != null)
 				{
-					num2 = @base.HeaderMaker.Width;
+					headerWidth = @base.HeaderMaker.Width;
 				}
 				@base.Container.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition
 				{
-					Width = new GridLength(num2, GridUnitType.Pixel),
-					MinWidth = num2,
-					MaxWidth = num2
+					Width = new GridLength(headerWidth, GridUnitType.Pixel),
+					MinWidth = headerWidth,
+					MaxWidth = headerWidth
 				});
 				@base.Container.ColumnDefinitions.Add(new System.Windows.Controls.ColumnDefinition
 				{
@@ -83,15 +83,15 @@ namespace Melriria.WPF.Controls.Form
 					{
 						Height = (GridLength)(_defaultTitleHeight ?? default(GridLength))
 					});
-					Grid.SetRow(@base.Title, num);
+					Grid.SetRow(@base.Title, row);
 					Grid.SetColumn(@base.Title, 0);
 					Grid.SetColumnSpan(@base.Title, 2);
 					@base.Container.Children.Add(@base.Title);
-					num++;
+					row++;
 					if (@base.LineSpacing > 0.0)
 					{
 						@base.Container.RowDefinitions.Add(new System.Windows.Controls.RowDefinition { Height = new GridLength(@base.LineSpacing, GridUnitType.Pixel) });
-						num++;
+						row++;
 					}
 				}
 				// Placement is a flag value, so Top and Bottom may both be set, and the button bar
@@ -102,29 +102,28 @@ namespace Melriria.WPF.Controls.Form
 					{
 						Height = new GridLength(1.0, GridUnitType.Auto)
 					});
-					FrameworkElement frameworkElement = (FrameworkElement)(object)@base.ButtonMaker
-						.Invoke(@base);
-					if (frameworkElement is CommandStack) list.Add((CommandStack)frameworkElement);
-					frameworkElement.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-					Grid.SetRow(frameworkElement, num);
-					Grid.SetColumn(frameworkElement, 0);
-					Grid.SetColumnSpan(frameworkElement, 2);
+					FrameworkElement topButtons = (FrameworkElement)@base.ButtonMaker.Invoke(@base);
+					if (topButtons is CommandStack) stacks.Add((CommandStack)topButtons);
+					topButtons.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+					Grid.SetRow(topButtons, row);
+					Grid.SetColumn(topButtons, 0);
+					Grid.SetColumnSpan(topButtons, 2);
 					// Tying Width to the scroller's viewport width and Margin to its horizontal
 					// offset keeps the bar in view while the form scrolls sideways.
-					Binding binding = new Binding("ViewportWidth");
-					binding.Source = @base.Scroller;
-					frameworkElement.SetBinding(FrameworkElement.WidthProperty, binding);
-					frameworkElement.SetBinding(FrameworkElement.MaxWidthProperty, binding);
-					Binding obj = new Binding("HorizontalOffset");
-					obj.Source = @base.Scroller;
-					obj.Converter = _marginConverter;
-					frameworkElement.SetBinding(FrameworkElement.MarginProperty, obj);
-					@base.Container.Children.Add(frameworkElement);
-					num++;
+					Binding widthBinding = new Binding("ViewportWidth");
+					widthBinding.Source = @base.Scroller;
+					topButtons.SetBinding(FrameworkElement.WidthProperty, widthBinding);
+					topButtons.SetBinding(FrameworkElement.MaxWidthProperty, widthBinding);
+					Binding marginBinding = new Binding("HorizontalOffset");
+					marginBinding.Source = @base.Scroller;
+					marginBinding.Converter = _marginConverter;
+					topButtons.SetBinding(FrameworkElement.MarginProperty, marginBinding);
+					@base.Container.Children.Add(topButtons);
+					row++;
 					// This spacing row is added even when LineSpacing is zero, giving a
 					// zero-height row.
 					@base.Container.RowDefinitions.Add(new System.Windows.Controls.RowDefinition { Height = new GridLength(@base.LineSpacing, GridUnitType.Pixel) });
-					num++;
+					row++;
 				}
 
 				foreach (BaseColumnFactory current in @base.Columns)
@@ -134,37 +133,31 @@ namespace Melriria.WPF.Controls.Form
 					// A heading is made only when the header column has width and the column does
 					// not suppress it. The header maker places the heading in this row, and a null
 					// result is skipped.
-					if (num2 > 0.0 && !current.SuppressHeading && @base.HeaderMaker != null)
+					if (headerWidth > 0.0 && !current.SuppressHeading && @base.HeaderMaker != null)
 					{
-						FrameworkElement frameworkElement2 = @base.HeaderMaker.Create(@base, current.Path, current.Header, num, current.Height);
-						if (frameworkElement2 != null)
+						FrameworkElement header = @base.HeaderMaker.Create(@base, current.Path, current.Header, row, current.Height);
+						if (header != null)
 						{
-							@base.Container.Children.Add(frameworkElement2);
+							@base.Container.Children.Add(header);
 						}
 					}
-					FrameworkElement frameworkElement3 = current.CreateControl(@base);
-					if (!dictionary.ContainsKey(current.Path))
+					FrameworkElement control = current.CreateControl(@base);
+					if (!controls.ContainsKey(current.Path))
 					{
-						dictionary.Add(current.Path, frameworkElement3);
+						controls.Add(current.Path, control);
 					}
 					// Only the bottom margin is replaced, so the control's left, top and right
 					// margins survive. For example, margin 4,2,4,0 with spacing 6 becomes 4,2,4,6.
 					if (@base.LineSpacing > 0.0)
 					{
-						FrameworkElement obj = frameworkElement3;
-						Thickness margin = frameworkElement3.Margin;
-						double left = margin.Left;
-						margin = frameworkElement3.Margin;
-						double top = margin.Top;
-						margin = frameworkElement3.Margin;
-						Thickness thickness = new Thickness(left, top, margin.Right, @base.LineSpacing);
-						obj.Margin = thickness;
+						Thickness margin = control.Margin;
+						control.Margin = new Thickness(margin.Left, margin.Top, margin.Right, @base.LineSpacing);
 					}
-					frameworkElement3.Height = current.Height;
-					Grid.SetRow(frameworkElement3, num);
-					Grid.SetColumn(frameworkElement3, 1);
-					@base.Container.Children.Add(frameworkElement3);
-					num++;
+					control.Height = current.Height;
+					Grid.SetRow(control, row);
+					Grid.SetColumn(control, 1);
+					@base.Container.Children.Add(control);
+					row++;
 				}
 				// The bottom bar sits in the input column only. It is capped at 640 pixels until
 				// the width binding takes over, and it binds to the scroller by element name
@@ -175,24 +168,24 @@ namespace Melriria.WPF.Controls.Form
 					{
 						Height = new GridLength(1.0, GridUnitType.Auto)
 					});
-					FrameworkElement frameworkElement4 = (FrameworkElement)(object)@base.ButtonMaker.Invoke(@base);
-					if (frameworkElement4 is CommandStack) list.Add((CommandStack)frameworkElement4);
-					frameworkElement4.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
-					frameworkElement4.MaxWidth = 640.0;
-					Grid.SetRow(frameworkElement4, num);
-					Grid.SetColumn(frameworkElement4, 1);
-					Binding binding2 = new Binding("ViewportWidth");
-					binding2.ElementName = @base.Scroller.Name;
-					frameworkElement4.SetBinding(FrameworkElement.WidthProperty, binding2);
-					frameworkElement4.SetBinding(FrameworkElement.MaxWidthProperty, binding2);
-					Binding binding3 = new Binding("HorizontalOffset");
-					binding3.ElementName = @base.Scroller.Name;
-					binding3.Converter = _marginConverter;
-					frameworkElement4.SetBinding(FrameworkElement.MarginProperty, binding3);
-					@base.Container.Children.Add(frameworkElement4);
-					num++;
+					FrameworkElement bottomButtons = (FrameworkElement)@base.ButtonMaker.Invoke(@base);
+					if (bottomButtons is CommandStack) stacks.Add((CommandStack)bottomButtons);
+					bottomButtons.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
+					bottomButtons.MaxWidth = 640.0;
+					Grid.SetRow(bottomButtons, row);
+					Grid.SetColumn(bottomButtons, 1);
+					Binding bottomWidthBinding = new Binding("ViewportWidth");
+					bottomWidthBinding.ElementName = @base.Scroller.Name;
+					bottomButtons.SetBinding(FrameworkElement.WidthProperty, bottomWidthBinding);
+					bottomButtons.SetBinding(FrameworkElement.MaxWidthProperty, bottomWidthBinding);
+					Binding bottomMarginBinding = new Binding("HorizontalOffset");
+					bottomMarginBinding.ElementName = @base.Scroller.Name;
+					bottomMarginBinding.Converter = _marginConverter;
+					bottomButtons.SetBinding(FrameworkElement.MarginProperty, bottomMarginBinding);
+					@base.Container.Children.Add(bottomButtons);
+					row++;
 				}
-				return dictionary;
+				return controls;
 			}
 		}
 	}

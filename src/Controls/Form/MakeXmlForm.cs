@@ -36,15 +36,15 @@ namespace Melriria.WPF.Controls.Form
 			_mapper = new Dictionary<string, AddBox>(StringComparer.CurrentCultureIgnoreCase);
 			// The list of box types comes from a comma-separated default. A name repeated in that
 			// list makes Dictionary.Add throw here.
-			string[] array = Strings.Split(Conversions.ToString(mGlobal.Defaults["Form.XmlMakeColumns.Boxes"]), ",", -1, CompareMethod.Binary);
+			string[] boxes = Strings.Split(Conversions.ToString(mGlobal.Defaults["Form.XmlMakeColumns.Boxes"]), ",", -1, CompareMethod.Binary);
 			checked
 			{
-				int num = array.Length - 1;
-				for (int i = 0; i <= num; i++)
+				int loopTo = boxes.Length - 1;
+				for (int i = 0; i <= loopTo; i++)
 				{
-					string text = array[i];
-					text = Strings.Trim(text);
-					_mapper.Add(text, (AddBox)mGlobal.Defaults["Form.XmlMakeColumns." + text]);
+					string box = boxes[i];
+					box = Strings.Trim(box);
+					_mapper.Add(box, (AddBox)mGlobal.Defaults["Form.XmlMakeColumns." + box]);
 				}
 			}
 		}
@@ -101,13 +101,13 @@ namespace Melriria.WPF.Controls.Form
 			container.RowDefinitions.Clear();
 			container.ColumnDefinitions.Clear();
 			container.Tag = new List<CommandStack>();
-			Dictionary<string, System.Windows.FrameworkElement> dictionary = new Dictionary<string, System.Windows.FrameworkElement>(StringComparer.CurrentCultureIgnoreCase);
+			Dictionary<string, System.Windows.FrameworkElement> controls = new Dictionary<string, System.Windows.FrameworkElement>(StringComparer.CurrentCultureIgnoreCase);
 			AddColumn(container, _oneStar);
 			if (@base.Title != null)
 			{
-				int num2 = this.AddRow(container, (GridLength)(_defaultTitleHeight ?? default(GridLength)));
+				int titleRow = this.AddRow(container, (GridLength)(_defaultTitleHeight ?? default(GridLength)));
 				@base.Title.VerticalAlignment = VerticalAlignment.Bottom;
-				Grid.SetRow(@base.Title, num2);
+				Grid.SetRow(@base.Title, titleRow);
 				Grid.SetColumn(@base.Title, 0);
 				// The title is detached from any earlier grid parent first, since adding an
 				// element that still has a parent throws.
@@ -121,11 +121,11 @@ namespace Melriria.WPF.Controls.Form
 					this.AddRow(container, new GridLength(@base.LineSpacing, GridUnitType.Pixel));
 				}
 			}
-			ProcessChildren(container, documentElement, dictionary, true);
+			ProcessChildren(container, documentElement, controls, true);
 			checked
 			{
 				@base.Container.RowDefinitions.Add(new System.Windows.Controls.RowDefinition { Height = new GridLength(@base.LineSpacing) });
-				return dictionary;
+				return controls;
 			}
 		}
 
@@ -136,8 +136,8 @@ namespace Melriria.WPF.Controls.Form
 		protected void ColumnGroup(Grid container, XmlElement root, Dictionary<string, System.Windows.FrameworkElement> list, int row, int col)
 		{
 			Grid grid = new Grid();
-			Grid.SetRow(grid, checked(row));
-			Grid.SetColumn(grid, checked(col));
+			Grid.SetRow(grid, row);
+			Grid.SetColumn(grid, col);
 			AddRow(grid, _oneAuto);
 			container.Children.Add(grid);
 			this.ProcessChildren(grid, root, list, false);
@@ -170,10 +170,10 @@ namespace Melriria.WPF.Controls.Form
 			Grid.SetRow(grid, row);
 			Grid.SetColumn(grid, col);
 			container.Children.Add(grid);
-			List<string> list2 = new List<string>();
+			List<string> lines = new List<string>();
 			// Each CRLF-separated line of the element text is passed on as one CSV line.
-			list2.AddRange(Strings.Split(root.InnerText, "\r\n"));
-			this._csv.MakeForm(this._form, grid, false, list2, list);
+			lines.AddRange(Strings.Split(root.InnerText, "\r\n"));
+			this._csv.MakeForm(this._form, grid, false, lines, list);
 		}
 
 		protected virtual void ProcessChildren(Grid container, XmlElement root, Dictionary<string, System.Windows.FrameworkElement> list, bool isRow)
@@ -191,13 +191,13 @@ namespace Melriria.WPF.Controls.Form
 						{
 							continue;
 						}
-						int num = 0;
-						int num2 = 0;
+						int row = 0;
+						int col = 0;
 						GridLength size;
 						if (isRow)
 						{
 							size = GetSize(xmlElement, "height", "A");
-							num = AddRow(container, size);
+							row = AddRow(container, size);
 						}
 						else
 						{
@@ -208,25 +208,25 @@ namespace Melriria.WPF.Controls.Form
 								AddColumn(container, new GridLength(_boxSpacing));
 							}
 							size = GetSize(xmlElement, "width", "1*");
-							num2 = AddColumn(container, size);
+							col = AddColumn(container, size);
 						}
 						// Tag names are matched case-insensitively. Unknown tags still consume the
 						// row or column they were given.
-						string a = Strings.LCase(xmlElement.Name);
-						if (Operators.CompareString(a, "cols", false) != 0)
+						string tag = Strings.LCase(xmlElement.Name);
+						if (Operators.CompareString(tag, "cols", false) != 0)
 						{
-							if (Operators.CompareString(a, "box", false) == 0)
+							if (Operators.CompareString(tag, "box", false) == 0)
 							{
-								BoxGroup(container, xmlElement, list, num, num2);
+								BoxGroup(container, xmlElement, list, row, col);
 							}
-							else if (Operators.CompareString(a, "csv", false) == 0)
+							else if (Operators.CompareString(tag, "csv", false) == 0)
 							{
-								CsvLineGroup(container, xmlElement, list, num, num2);
+								CsvLineGroup(container, xmlElement, list, row, col);
 							}
 						}
 						else
 						{
-							ColumnGroup(container, xmlElement, list, num, num2);
+							ColumnGroup(container, xmlElement, list, row, col);
 						}
 					}
 				}
@@ -254,23 +254,23 @@ namespace Melriria.WPF.Controls.Form
 			{
 				text = "";
 			}
-			string text2 = Strings.Trim(text);
-			if (Operators.CompareString(text2, string.Empty, false) == 0)
+			string trimmed = Strings.Trim(text);
+			if (Operators.CompareString(trimmed, string.Empty, false) == 0)
 			{
-				text2 = defaultValue;
+				trimmed = defaultValue;
 			}
-			string a = Strings.LCase(Strings.Right(text2, 1));
-			if (Operators.CompareString(a, "a", false) != 0)
+			string unit = Strings.LCase(Strings.Right(trimmed, 1));
+			if (Operators.CompareString(unit, "a", false) != 0)
 			{
-				if (Operators.CompareString(a, "*", false) == 0)
+				if (Operators.CompareString(unit, "*", false) == 0)
 				{
 					type = GridUnitType.Star;
-					value = text2.Length == 1 ? 1.0 : Conversion.Val(Strings.Left(text2, checked(text2.Length - 1)));
+					value = trimmed.Length == 1 ? 1.0 : Conversion.Val(Strings.Left(trimmed, checked(trimmed.Length - 1)));
 				}
 				else
 				{
 					type = GridUnitType.Pixel;
-					value = Conversion.Val(text2);
+					value = Conversion.Val(trimmed);
 				}
 			}
 			else

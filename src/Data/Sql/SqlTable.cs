@@ -111,8 +111,8 @@ namespace Melriria.WPF.Data.Sql
 		public Type get_ColumnDotNetType(int index)
         {
             object objectValue = RuntimeHelpers.GetObjectValue(_columnDef.Rows[index]);
-		    bool collumnIsRequired = get_CollumnIsRequired(index);
-		    return SqlSupport.SqlToDotNet(Conversions.ToString(NewLateBinding.LateGet(objectValue, null, "typeName", new object[0], null, null, null)), collumnIsRequired);
+		    bool columnIsRequired = get_CollumnIsRequired(index);
+		    return SqlSupport.SqlToDotNet(Conversions.ToString(NewLateBinding.LateGet(objectValue, null, "typeName", new object[0], null, null, null)), columnIsRequired);
 		}
 
 		public int get_ColumnWidth(int index)
@@ -235,8 +235,8 @@ namespace Melriria.WPF.Data.Sql
 			PrimaryKeyColumns = pkFields;
 			ColumnsToSave = saveFields;
 			GetColumnData();
-			List<string> list = new List<string>();
-			List<string> list2 = new List<string>();
+			List<string> keyColumns = new List<string>();
+			List<string> writableColumns = new List<string>();
 			checked
 			{
 				using IEnumerator<Row> enumerator = _columnDef.Rows.Rows.GetEnumerator();
@@ -249,25 +249,25 @@ namespace Melriria.WPF.Data.Sql
 					}
 					if (NewLateBinding.LateGet(current, null, "primaryKeyOrder", new object[0], null, null, null) != null)
 					{
-						list.Add(Conversions.ToString(NewLateBinding.LateGet(current, null, "columnName", new object[0], null, null, null)));
+						keyColumns.Add(Conversions.ToString(NewLateBinding.LateGet(current, null, "columnName", new object[0], null, null, null)));
 					}
-					if (ConditionalCompareObjectEqual(NewLateBinding.LateGet(current, null, "isReadOnly", new object[0], null, null, null), (object)0, false))
+					if (ConditionalCompareObjectEqual(NewLateBinding.LateGet(current, null, "isReadOnly", new object[0], null, null, null), 0, false))
 					{
-						list2.Add(Conversions.ToString(NewLateBinding.LateGet(current, null, "columnName", new object[0], null, null, null)));
+						writableColumns.Add(Conversions.ToString(NewLateBinding.LateGet(current, null, "columnName", new object[0], null, null, null)));
 					}
 				}
 				if (_primaryKeyColumns.Count == 0)
 				{
-					foreach (string item in list)
+					foreach (string item in keyColumns)
 					{
 						_primaryKeyColumns.Add(item);
 					}
 				}
 				if (_columnsToSave.Count == 0)
 				{
-					foreach (string item2 in list2)
+					foreach (string item in writableColumns)
 					{
-						_columnsToSave.Add(item2);
+						_columnsToSave.Add(item);
 					}
 				}
 				if (CompareString(orderBy, string.Empty, false) == 0)
@@ -355,7 +355,7 @@ namespace Melriria.WPF.Data.Sql
 			{
 				StringBuilder stringBuilder = new StringBuilder();
 				int num = 0;
-				List<Row> list2 = new List<Row>();
+				List<Row> batch = new List<Row>();
 				if (batchSize < 1)
 				{
 					batchSize = 1;
@@ -372,8 +372,8 @@ namespace Melriria.WPF.Data.Sql
 						{
 							stringBuilder.AppendLine("COMMIT TRANSACTION");
 						}
-						ExecuteSql(stringBuilder.ToString(), list2);
-						list2.Clear();
+						ExecuteSql(stringBuilder.ToString(), batch);
+						batch.Clear();
 						stringBuilder.Length = 0;
 						if (batchSize > 1)
 						{
@@ -394,7 +394,7 @@ namespace Melriria.WPF.Data.Sql
 					}
 					if (CompareString(_identityColumn, string.Empty, false) != 0)
 					{
-						list2.Add(added);
+						batch.Add(added);
 					}
 					num++;
 				}
@@ -411,8 +411,8 @@ namespace Melriria.WPF.Data.Sql
 								{
 									stringBuilder.AppendLine("COMMIT TRANSACTION");
 								}
-								ExecuteSql(stringBuilder.ToString(), list2);
-								list2.Clear();
+								ExecuteSql(stringBuilder.ToString(), batch);
+								batch.Clear();
 								stringBuilder.Length = 0;
 								if (batchSize > 1)
 								{
@@ -435,7 +435,7 @@ namespace Melriria.WPF.Data.Sql
 							{
 								stringBuilder.AppendLine(SaveSql(current));
 							}
-							list2.Add(current);
+							batch.Add(current);
 							num++;
 						}
 					}
@@ -452,8 +452,8 @@ namespace Melriria.WPF.Data.Sql
 							{
 								stringBuilder.AppendLine("COMMIT TRANSACTION");
 							}
-							ExecuteSql(stringBuilder.ToString(), list2);
-							list2.Clear();
+							ExecuteSql(stringBuilder.ToString(), batch);
+							batch.Clear();
 							stringBuilder.Length = 0;
 							if (batchSize > 1)
 							{
@@ -469,8 +469,8 @@ namespace Melriria.WPF.Data.Sql
 				{
 					stringBuilder.AppendLine("COMMIT TRANSACTION");
 				}
-				ExecuteSql(stringBuilder.ToString(), list2);
-				list2.Clear();
+				ExecuteSql(stringBuilder.ToString(), batch);
+				batch.Clear();
 			}
 		}
 
@@ -735,15 +735,14 @@ namespace Melriria.WPF.Data.Sql
 			}
 			else
 			{
-				string[] array2 = array;
                 checked
 				{
-				    foreach (string value2 in array2)
+				    foreach (string part in array)
 				    {
-				        string value3 = Strings.Trim(value2);
-				        if (!hashSet.Contains(value3))
+				        string name = Strings.Trim(part);
+				        if (!hashSet.Contains(name))
 				        {
-				            hashSet.Add(value3);
+				            hashSet.Add(name);
 				        }
 				    }
 				    result = hashSet;
