@@ -46,9 +46,9 @@ namespace Melriria.WPF.Controls
         public void Wait(TimeSpan delay)
         {
             _pending = true;
-            // A period of -1 ms fires once. Calling Wait again before it elapses restarts the
+            // An infinite period fires once. Calling Wait again before it elapses restarts the
             // countdown, so a burst of calls yields one action, run the delay after the last call.
-            _timer.Change(delay, TimeSpan.FromMilliseconds(-1));
+            _timer.Change(delay, Timeout.InfiniteTimeSpan);
         }
 
         private bool disposedValue = false;

@@ -20,37 +20,13 @@ namespace Melriria.WPF.Controls
 
         // represents item source
         private object _itemsSource = null;
-        private ICollectionView __view = null;
         // represents view
-        private ICollectionView _view
-        {
-            get
-            {
-                return __view;
-            }
-
-            set
-            {
-                __view = value;
-            }
-        }
+        private ICollectionView _view = null;
 
         // represents commands
         private ActionStack _commands;
-        private TextBox __filterText;
         // represents filter text
-        private TextBox _filterText
-        {
-            get
-            {
-                return __filterText;
-            }
-
-            set
-            {
-                __filterText = value;
-            }
-        }
+        private TextBox _filterText;
         // represents count view
         private TextBlock _countView;
 
@@ -67,9 +43,9 @@ namespace Melriria.WPF.Controls
         public Filter()
         {
             // init text box
-            _filterText = (TextBox)(new TextBox());
-            _countView = (TextBlock)(new TextBlock());
-            _commands = (ActionStack)(new ActionStack());
+            _filterText = new TextBox();
+            _countView = new TextBlock();
+            _commands = new ActionStack();
             _filter = null;
             // source item manager
             SelectItemsManager = new Melriria.WPF.Controls.Form.SelectIManageItems();
@@ -120,7 +96,7 @@ namespace Melriria.WPF.Controls
             while (i >= 0)
             {
                 fields[i] = Strings.Trim(fields[i]);
-                System.Threading.Interlocked.Decrement(ref i);
+                i -= 1;
             }
             ViewFilter = new FilterViewFields()
             {
@@ -213,22 +189,22 @@ namespace Melriria.WPF.Controls
                 {
                     _itemsSource = value;
                     ItemsManager = SelectItemsManager.Select(value);
-                    var _OldView = _view;
+                    var oldView = _view;
                     _view = ItemsManager.View();
                     // reset filter, if
-                    if (_view != _OldView)
+                    if (_view != oldView)
                     {
                         // The filter handler is kept when a new view wraps the same source
                         // collection. It is dropped when either view is null or the collections
                         // differ, so fields set up for one collection are not applied to another.
-                        if (_view is null || _OldView is null)
+                        if (_view is null || oldView is null)
                         {
                             _filter = null;
                         }
                     }
-                    if (_view is not null && _OldView is not null)
+                    if (_view is not null && oldView is not null)
                     {
-                        if (_view.SourceCollection != _OldView.SourceCollection)
+                        if (_view.SourceCollection != oldView.SourceCollection)
                         {
                             _filter = null;
                         }

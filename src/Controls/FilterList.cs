@@ -66,12 +66,12 @@ namespace Melriria.WPF.Controls
         {
             Loaded += FilterList_Loaded;
             // define variables
-            _grid = (Grid)(new Grid());
-            _filter = (Filter)(new Filter());
-            _separator = (Border)(new Border());
+            _grid = new Grid();
+            _filter = new Filter();
+            _separator = new Border();
             // Assigned through the _list property so its setter hooks GotFocus, the mouse handlers
             // and SelectionChanged; writing __list directly would skip them.
-            _list = (ListBox)(new ListBox());
+            _list = new ListBox();
             _itemsSource = null;
 
             // grid settings
@@ -556,7 +556,7 @@ namespace Melriria.WPF.Controls
                 }
             }
         }
-        private void SearchCommand(object snd)
+        private void SearchCommand(object sender)
         {
             // apply filter
             _filter.ApplyFilter();

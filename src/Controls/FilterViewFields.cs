@@ -261,7 +261,7 @@ namespace Melriria.WPF.Controls
                 int segmentCount = _filterTextValues.Count;
 
                 // Which segments have we found
-                bool[] foundSegment = new bool[segmentCount - 1 + 1];
+                bool[] foundSegment = new bool[segmentCount];
                 int lastIndex = foundSegment.Length - 1;
                 for (int f = 0; f <= lastIndex; f++)
                 {

@@ -16,9 +16,8 @@ namespace Melriria.WPF.Controls
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is CornerRadius v0 && targetType == typeof(string))
+            if (value is CornerRadius v && targetType == typeof(string))
             {
-                CornerRadius v = v0;
                 if (v.BottomLeft == v.BottomRight && v.BottomLeft == v.TopLeft && v.BottomLeft == v.TopRight)
                     return FormattableString.Invariant($"{v.TopLeft}");
                 else
@@ -35,11 +34,11 @@ namespace Melriria.WPF.Controls
             {
                 // Val reads the leading number and gives 0 for text it cannot read, so a malformed
                 // part becomes 0 instead of failing. Counts other than 1 or 4 return null.
-                string[] params1 = Strings.Split(Conversions.ToString(value), ",");
-                if (params1.Length == 1)
-                    return new CornerRadius(Conversion.Val(params1[0]));
-                else if (params1.Length == 4)
-                    return new CornerRadius(Conversion.Val(params1[0]), Conversion.Val(params1[1]), Conversion.Val(params1[2]), Conversion.Val(params1[3]));
+                string[] parts = Strings.Split(str, ",");
+                if (parts.Length == 1)
+                    return new CornerRadius(Conversion.Val(parts[0]));
+                else if (parts.Length == 4)
+                    return new CornerRadius(Conversion.Val(parts[0]), Conversion.Val(parts[1]), Conversion.Val(parts[2]), Conversion.Val(parts[3]));
             }
             return null;
         }
@@ -51,10 +50,9 @@ namespace Melriria.WPF.Controls
         {
             // Auto is shown as "A", star sizes end in "*" (for example 2* as "2*"), and pixel
             // sizes are the bare number.
-            if (value is GridLength v0 && targetType == typeof(string))
+            if (value is GridLength v && targetType == typeof(string))
             {
-                GridLength v = v0;
-                string s = string.Empty;
+                string s;
                 if (v.IsAuto)
                     s = "A";
                 else
@@ -72,20 +70,20 @@ namespace Melriria.WPF.Controls
         {
             if (value is string str && targetType == typeof(GridLength))
             {
-                var param1 = Strings.Trim(Conversions.ToString(value));
+                var text = Strings.Trim(str);
                 // Any text starting with "a" or "A" means Auto. Empty or blank text gives a pixel
                 // length of 0.
-                if (Operators.CompareString(Strings.Left(param1, 1).ToLower(), "a", false) == 0)
+                if (Operators.CompareString(Strings.Left(text, 1).ToLower(), "a", false) == 0)
                     return new GridLength(1.0, GridUnitType.Auto);
-                else if (Operators.CompareString(Strings.Right(param1, 1), "*", false) == 0)
+                else if (Operators.CompareString(Strings.Right(text, 1), "*", false) == 0)
                 {
                     // The trailing "*" is removed before parsing, and "*" alone becomes a star of
                     // 1.
-                    param1 = Strings.Mid(param1, 1, param1.Length - 1);
-                    return new GridLength(param1.Length == 0 ? 1.0 : Conversion.Val(param1), GridUnitType.Star);
+                    text = Strings.Mid(text, 1, text.Length - 1);
+                    return new GridLength(text.Length == 0 ? 1.0 : Conversion.Val(text), GridUnitType.Star);
                 }
                 else
-                    return new GridLength(Conversion.Val(param1), GridUnitType.Pixel);
+                    return new GridLength(Conversion.Val(text), GridUnitType.Pixel);
             }
             return null;
         }
@@ -99,9 +97,8 @@ namespace Melriria.WPF.Controls
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value is Thickness v0 && targetType == typeof(string))
+            if (value is Thickness v && targetType == typeof(string))
             {
-                Thickness v = v0;
                 // One number means all sides are equal and two numbers mean left/right and
                 // top/bottom, which matches the two-part form read back by ConvertBack.
                 if (v.Left == v.Top && v.Left == v.Right && v.Left == v.Bottom)
@@ -119,13 +116,13 @@ namespace Melriria.WPF.Controls
         {
             if (value is string str && targetType == typeof(Thickness))
             {
-                string[] params1 = Strings.Split(Conversions.ToString(value), ",");
-                if (params1.Length == 1)
-                    return new Thickness(Conversion.Val(params1[0]));
-                else if (params1.Length == 2)
-                    return new Thickness(Conversion.Val(params1[0]), Conversion.Val(params1[1]), Conversion.Val(params1[0]), Conversion.Val(params1[1]));
-                else if (params1.Length == 4)
-                    return new Thickness(Conversion.Val(params1[0]), Conversion.Val(params1[1]), Conversion.Val(params1[2]), Conversion.Val(params1[3]));
+                string[] parts = Strings.Split(str, ",");
+                if (parts.Length == 1)
+                    return new Thickness(Conversion.Val(parts[0]));
+                else if (parts.Length == 2)
+                    return new Thickness(Conversion.Val(parts[0]), Conversion.Val(parts[1]), Conversion.Val(parts[0]), Conversion.Val(parts[1]));
+                else if (parts.Length == 4)
+                    return new Thickness(Conversion.Val(parts[0]), Conversion.Val(parts[1]), Conversion.Val(parts[2]), Conversion.Val(parts[3]));
                 else
                     throw new InvalidCastException();
             }
@@ -140,8 +137,8 @@ namespace Melriria.WPF.Controls
         {
             // Anything other than a solid brush shown as text gives a transparent brush, not a
             // string.
-            if (targetType == typeof(string) && value is SolidColorBrush colorBrush1)
-                return NamedColors.ToName(colorBrush1.Color);
+            if (targetType == typeof(string) && value is SolidColorBrush brush)
+                return NamedColors.ToName(brush.Color);
             else
                 return Brushes.Transparent!;
         }
@@ -152,7 +149,7 @@ namespace Melriria.WPF.Controls
             {
                 // A name NamedColors does not know gives a transparent brush, so unknown text is
                 // not reported as an error.
-                Color? color = NamedColors.FromName(Conversions.ToString(value));
+                Color? color = NamedColors.FromName(str);
                 if (color != null)
                     return new SolidColorBrush(color.Value);
             }
@@ -166,8 +163,8 @@ namespace Melriria.WPF.Controls
         {
             // Any other value or target type gives Colors.Transparent, which is also the fallback
             // for unknown names in ConvertBack.
-            if (targetType == typeof(string) && value is Color color1)
-                return NamedColors.ToName((Color)value);
+            if (targetType == typeof(string) && value is Color color)
+                return NamedColors.ToName(color);
 
             return Colors.Transparent;
         }
@@ -176,7 +173,7 @@ namespace Melriria.WPF.Controls
         {
             if (targetType == typeof(Color) && value is string str)
             {
-                Color? color = NamedColors.FromName(Conversions.ToString(value));
+                Color? color = NamedColors.FromName(str);
                 if (color != null)
                     return color.Value;
             }

@@ -73,7 +73,7 @@ namespace Melriria.WPF.Controls.Form
             // NaN sizes the checkbox to its content; Width is ignored here.
             c.Width = double.NaN;
             c.Height = Height;
-            c.Tag = (Object)oBinding;
+            c.Tag = oBinding;
 
             return c;
         }

@@ -74,7 +74,7 @@ namespace Melriria.WPF.Controls.Form
             // Unlike the checkbox, the toggle takes the configured Width and has no top margin.
             c.Width = Width;
             c.Height = Height;
-            c.Tag = (Object)oBinding;
+            c.Tag = oBinding;
 
             return c;
         }

@@ -151,12 +151,12 @@ namespace Melriria.WPF.Controls.Form
                 binding.NotifyOnValidationError = true;
             }
             // If MaxValue is below MinValue, the Slider coerces Maximum up to Minimum.
-            slider.Minimum = (double)this.MinValue;
-            slider.Maximum = (double)this.MaxValue;
-            slider.LargeChange = (double)this.LargeChange;
-            slider.SmallChange = (double)this.SmallChange;
+            slider.Minimum = this.MinValue;
+            slider.Maximum = this.MaxValue;
+            slider.LargeChange = this.LargeChange;
+            slider.SmallChange = this.SmallChange;
             slider.TickPlacement = (TickPlacement)this.TickPlacement;
-            slider.TickFrequency = (double) this.TickFrequency;
+            slider.TickFrequency = this.TickFrequency;
             binding.Mode = BindingMode.TwoWay;
             binding.UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged;
             // The binding is set after Minimum and Maximum so the source value is coerced against

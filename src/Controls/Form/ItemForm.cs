@@ -321,7 +321,7 @@ namespace Melriria.WPF.Controls.Form
       {
         if (string.Compare(_columns[i].Path, name, true) == 0)
         {
-          return (BaseColumnFactory)_columns[i];
+          return _columns[i];
         }
       }
       return null;
@@ -447,7 +447,7 @@ namespace Melriria.WPF.Controls.Form
       }
       set
       {
-        var replaced = false;
+        bool replaced;
         // A default maker is always created here, even when a non-null value is given, so that the
         // type comparison below has something to compare against.
         var defaultFormMakerType = NewLateBinding.LateGet(mGlobal.Defaults["Form.MakeForm"], null, "Invoke", Array.Empty<object>(), null, null, null);
@@ -495,7 +495,7 @@ namespace Melriria.WPF.Controls.Form
 
         foreach (var column in columns)
         {
-          _columns.Add((BaseColumnFactory)column);
+          _columns.Add(column);
         }
       }
     }
@@ -627,7 +627,7 @@ namespace Melriria.WPF.Controls.Form
               if (Validation.GetHasError(child.Value)) return true;
             }
           }
-          catch (Exception ex)
+          catch (Exception)
           {
           }
         }

@@ -98,20 +98,18 @@ namespace Melriria.WPF.Controls.Form
       {
          get
          {
-            var Lines_a = Lines.ToArray();
-            return string.Join("\r\n", Lines_a);
+            return string.Join("\r\n", Lines);
          }
 
          // Appends to the current Lines instead of replacing them.
          set
          {
-            var Ar = Strings.Split(value, "\r\n");
-            // UBound + 1 - 1 is just the last index, so the loop covers every split piece,
-            // including an empty one after a trailing "\r\n".
-            int loopTo = (int)(Information.UBound(Ar) + 1L - 1L);
+            var arLines = Strings.Split(value, "\r\n");
+            // The loop covers every split piece, including an empty one after a trailing "\r\n".
+            int loopTo = Information.UBound(arLines);
             for (int i = 0; i <= loopTo; i++)
             {
-               string d = Ar[i];
+               string d = arLines[i];
                Lines.Add(d);
             }
          }
@@ -125,7 +123,7 @@ namespace Melriria.WPF.Controls.Form
       {
          string[] arLines;
          arLines = Strings.Split(text, "\r\n");
-         int loopTo = (int)(Information.UBound(arLines) + 1L - 1L);
+         int loopTo = Information.UBound(arLines);
          for (int i = 0; i <= loopTo; i++)
          {
             string d = arLines[i];
@@ -305,26 +303,26 @@ namespace Melriria.WPF.Controls.Form
                      else
                      {
 
-                        if (@factory.SuppressHeading == false && @base.HeaderMaker is not null)
+                        if (factory.SuppressHeading == false && @base.HeaderMaker is not null)
                         {
                            collectHeader = false;
                            // The caption for the first field goes into column 0 of the main grid
                            // at the current row.
-                           control = @base.HeaderMaker.Create(@base, factory.Path, factory.Header, currentRow, @factory.Height);
+                           control = @base.HeaderMaker.Create(@base, factory.Path, factory.Header, currentRow, factory.Height);
                            if (control is not null)
                            {
                               grid.Children.Add(control);
                            }
                         }
 
-                        control = @factory.CreateControl(Form);
+                        control = factory.CreateControl(Form);
                         // Any Height set by the factory is overwritten with the column's
                         // configured height.
-                        control.Height = @factory.Height;
+                        control.Height = factory.Height;
 
-                        if (!list.ContainsKey(@factory.Path))
+                        if (!list.ContainsKey(factory.Path))
                         {
-                           list.Add(@factory.Path, control);
+                           list.Add(factory.Path, control);
                         }
 
                         // ' Add unlabled controls
@@ -466,7 +464,6 @@ namespace Melriria.WPF.Controls.Form
          Binding mbind;
          // One converter instance is created lazily and shared by every command row.
          _marginConverter ??= new MarginConverter();
-         var w = _marginConverter;
          comStack = (FrameworkElement)Form.ButtonMaker(Form);
          Grid.SetRow(comStack, formRow);
          Grid.SetColumn(comStack, 0);
@@ -493,7 +490,7 @@ namespace Melriria.WPF.Controls.Form
          comStack.SetBinding(FrameworkElement.MaxWidthProperty, wbind);
          mbind = new Binding("HorizontalOffset");
          mbind.Source = Form.Scroller;
-         mbind.Converter = w;
+         mbind.Converter = _marginConverter;
          comStack.SetBinding(FrameworkElement.MarginProperty, mbind);
          grid.Children.Add(comStack);
          formRow += 1;
@@ -600,7 +597,7 @@ namespace Melriria.WPF.Controls.Form
                         // "=2*" a star share of 2, "=120" 120 pixels. No "=" or an empty width
                         // means a star share of 1.
                         var aCols = Strings.Split(sLine2, ",");
-                        int loopTo = (int)(Information.UBound(aCols) + 1L - 1L);
+                        int loopTo = Information.UBound(aCols);
                         for (int i = 0; i <= loopTo; i++)
                         {
                            string sCol = aCols[i];
@@ -610,14 +607,14 @@ namespace Melriria.WPF.Controls.Form
                            double width = 0.0;
                            bool isStar = false;
                            bool isAuto = false;
-                           string ChangeHeading = null;
+                           string changeHeading = null;
                            if (aInfor.Length > 1)
                            {
 
                               var aInfor2 = Strings.Split(aInfor[1], ";");
                               if (aInfor2.Length > 1)
                               {
-                                 ChangeHeading = aInfor2[1];
+                                 changeHeading = aInfor2[1];
                               }
 
                               if (aInfor2[0].Length > 0)
@@ -655,12 +652,12 @@ namespace Melriria.WPF.Controls.Form
 
                            // Names not found in Columns get a null Column; MakeForm drops the row
                            // for a line led by one and skips such entries elsewhere on a line.
-                           var d = new CsvFormCol() { Column = cList.ContainsKey(infor) ? (BaseColumnFactory)cList[infor] : null, Width = width, IsStar = isStar, IsAuto = isAuto, Original = Trim(sCol) };
-                           if (ChangeHeading != null & d.Column != null)
+                           var d = new CsvFormCol() { Column = cList.ContainsKey(infor) ? cList[infor] : null, Width = width, IsStar = isStar, IsAuto = isAuto, Original = Trim(sCol) };
+                           if (changeHeading != null & d.Column != null)
                            {
                               // The caption override is written onto the shared column factory, so
                               // it also changes that column's Header for every later use of it.
-                              d.Column.Header = ChangeHeading;
+                              d.Column.Header = changeHeading;
                            }
 
                            line.Add(d);
@@ -683,7 +680,7 @@ namespace Melriria.WPF.Controls.Form
          int i;
          for (i = 1; i <= value.Length; i++) // strip leading spaces
          {
-            if ((int)value[i - 1] > 32)
+            if (value[i - 1] > 32)
             {
                break;
             }

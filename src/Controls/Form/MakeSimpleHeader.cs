@@ -22,9 +22,9 @@ namespace Melriria.WPF.Controls.Form
 			Alignment = (System.Windows.HorizontalAlignment)Conversions.ToInteger(mGlobal.Defaults["Form.Column.SimpleHeader.Alignment"]);
 			Background = (System.Windows.Media.Brush)mGlobal.Defaults["Form.Column.SimpleHeader.Background"];
 			Thickness? thickness = (Thickness?)mGlobal.Defaults["Form.Column.SimpleHeader.Padding"];
-			this.Padding = (Thickness)(thickness ?? default(Thickness));
+			this.Padding = thickness ?? default(Thickness);
 			thickness = (Thickness?)mGlobal.Defaults["Form.Column.SimpleHeader.Margin"];
-			this.Margin = (Thickness)(thickness ?? default(Thickness));
+			this.Margin = thickness ?? default(Thickness);
 		}
 
 		public double Width

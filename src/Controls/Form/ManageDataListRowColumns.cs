@@ -24,7 +24,7 @@ namespace Melriria.WPF.Controls.Form
 				if ((value != null && !(value is Row))) {
 					throw new InvalidCastException("Must be Data.List.Row");
 				}
-				if ((value != (object)_dataContext)) {
+				if ((value != _dataContext)) {
 					_dataContext = ((Row)value);
 					_columnNames.Clear();
 				}

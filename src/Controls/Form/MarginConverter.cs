@@ -17,7 +17,7 @@ namespace Melriria.WPF.Controls.Form
         /// </summary>
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return new System.Windows.Thickness((double)Conversions.ToDouble(value),0d,0d,0d);
+            return new System.Windows.Thickness(Conversions.ToDouble(value),0d,0d,0d);
         }
 
         public object ConvertBack(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
