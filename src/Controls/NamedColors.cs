@@ -43,22 +43,22 @@ internal sealed class NamedColors
 			}
 			checked { index++; }
 		}
-		PropertyInfo[] props2 = typeof(SystemColors).GetProperties();
-		int num = 0;
-		while (num < props2.Length)
+		PropertyInfo[] systemProps = typeof(SystemColors).GetProperties();
+		int systemIndex = 0;
+		while (systemIndex < systemProps.Length)
 		{
-			PropertyInfo item2 = props2[num];
-			if (Operators.CompareString(item2.PropertyType.FullName, "System.Windows.Media.Color", false) == 0)
+			PropertyInfo systemItem = systemProps[systemIndex];
+			if (Operators.CompareString(systemItem.PropertyType.FullName, "System.Windows.Media.Color", false) == 0)
 			{
-				_sys.Add(item2.Name, item2.Name);
-				_all.Add(item2.Name, item2.Name);
-				Color c2 = (Color)FromName(item2.Name);
-				if (!_reverse.ContainsKey(c2))
+				_sys.Add(systemItem.Name, systemItem.Name);
+				_all.Add(systemItem.Name, systemItem.Name);
+				Color systemColor = (Color)FromName(systemItem.Name);
+				if (!_reverse.ContainsKey(systemColor))
 				{
-					_reverse.Add(c2, item2.Name);
+					_reverse.Add(systemColor, systemItem.Name);
 				}
 			}
-			checked { num++; }
+			checked { systemIndex++; }
 		}
 	}
 
@@ -96,8 +96,7 @@ internal sealed class NamedColors
 			// Spaces are dropped, so "Alice Blue" matches "AliceBlue".
 			if (Strings.InStr(name, " ", CompareMethod.Binary) > 0)
 			{
-				string text = name;
-				name = Strings.Replace(text, " ", "", 1, -1, CompareMethod.Binary);
+				name = Strings.Replace(name, " ", "", 1, -1, CompareMethod.Binary);
 			}
 			if (_all.ContainsKey(name))
 			{

@@ -59,18 +59,17 @@ namespace Melriria.WPF.Controls.Form
 					PropertyInfo[] properties = _dataContext.GetType().GetProperties();
 					checked
 					{
-						PropertyInfo[] array = properties;
-						for (int i = 0; i < array.Length; i++)
+						for (int i = 0; i < properties.Length; i++)
 						{
-							PropertyInfo propertyInfo = array[i];
-							bool flag = true;
+							PropertyInfo propertyInfo = properties[i];
+							bool mapped = true;
 							// When the column maker maps types, properties whose type has no
 							// mapping are left out.
 							if (this.Form.ColumnMaker is IMapColumns && !((IMapColumns)this.Form.ColumnMaker).ColumnMapper.ContainsKey(propertyInfo.PropertyType))
 							{
-								flag = false;
+								mapped = false;
 							}
-							if (flag && propertyInfo.CanRead && propertyInfo.CanWrite)
+							if (mapped && propertyInfo.CanRead && propertyInfo.CanWrite)
 							{
 								_columnNames.Add(propertyInfo.Name);
 							}

@@ -278,12 +278,12 @@ namespace Melriria.WPF.Data.Sql
 					{
 						while (enumerator2.MoveNext())
 						{
-							string current2 = enumerator2.Current;
+							string key = enumerator2.Current;
 							if (stringBuilder.Length != 0)
 							{
 								stringBuilder.Append(", ");
 							}
-							stringBuilder.Append(current2);
+							stringBuilder.Append(key);
 						}
 					}
 					finally
@@ -335,8 +335,8 @@ namespace Melriria.WPF.Data.Sql
 				using SqlCommand sqlCommand = new SqlCommand(text, sqlConnection);
 				using SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
 				DataList dataList = new DataList();
-				int num = ColumnCount - 1;
-				for (int i = 0; i <= num; i++)
+				int loopTo = ColumnCount - 1;
+				for (int i = 0; i <= loopTo; i++)
 				{
 					dataList.Columns.Add(this[i], "", get_ColumnDotNetType(i), get_ColumnWidth(i), get_CollumnIsRequired(i));
 				}
@@ -354,7 +354,7 @@ namespace Melriria.WPF.Data.Sql
 			checked
 			{
 				StringBuilder stringBuilder = new StringBuilder();
-				int num = 0;
+				int statements = 0;
 				List<Row> batch = new List<Row>();
 				if (batchSize < 1)
 				{
@@ -366,7 +366,7 @@ namespace Melriria.WPF.Data.Sql
 				}
 				foreach (Row added in list.Rows.Added())
 				{
-					if (num >= batchSize)
+					if (statements >= batchSize)
 					{
 						if (batchSize > 1)
 						{
@@ -379,7 +379,7 @@ namespace Melriria.WPF.Data.Sql
 						{
 							stringBuilder.AppendLine("BEGIN TRANSACTION");
 						}
-						num = 0;
+						statements = 0;
 					}
 					if (specificSql)
 					{
@@ -396,7 +396,7 @@ namespace Melriria.WPF.Data.Sql
 					{
 						batch.Add(added);
 					}
-					num++;
+					statements++;
 				}
 				using (IEnumerator<Row> enumerator = new List<Row>(list.Rows.Changed()).GetEnumerator())
 				{
@@ -405,7 +405,7 @@ namespace Melriria.WPF.Data.Sql
 						Row current = enumerator.Current;
 						if (!list.Rows.Added().Contains(current))
 						{
-							if (num >= batchSize)
+							if (statements >= batchSize)
 							{
 								if (batchSize > 1)
 								{
@@ -418,7 +418,7 @@ namespace Melriria.WPF.Data.Sql
 								{
 									stringBuilder.AppendLine("BEGIN TRANSACTION");
 								}
-								num = 0;
+								statements = 0;
 							}
 							if (specificSql)
 							{
@@ -436,7 +436,7 @@ namespace Melriria.WPF.Data.Sql
 								stringBuilder.AppendLine(SaveSql(current));
 							}
 							batch.Add(current);
-							num++;
+							statements++;
 						}
 					}
 				}
@@ -445,8 +445,8 @@ namespace Melriria.WPF.Data.Sql
 					using IEnumerator<Row> enumerator2 = list.Rows.Deleted().GetEnumerator();
 					while (enumerator2.MoveNext())
 					{
-						Row current2 = enumerator2.Current;
-						if (num >= batchSize)
+						Row deleted = enumerator2.Current;
+						if (statements >= batchSize)
 						{
 							if (batchSize > 1)
 							{
@@ -459,10 +459,10 @@ namespace Melriria.WPF.Data.Sql
 							{
 								stringBuilder.AppendLine("BEGIN TRANSACTION");
 							}
-							num = 0;
+							statements = 0;
 						}
-						stringBuilder.AppendLine(DeleteSql(current2));
-						num++;
+						stringBuilder.AppendLine(DeleteSql(deleted));
+						statements++;
 					}
 				}
 				if (batchSize > 1)
@@ -546,35 +546,35 @@ namespace Melriria.WPF.Data.Sql
 			stringBuilder.Append(" (");
             checked
 			{
-			    bool flag = true;
+			    bool first = true;
 			    foreach (string item in _columnsToSave)
 			    {
-			        if (!flag)
+			        if (!first)
 			        {
 			            stringBuilder.Append(", ");
 			        }
 			        else
 			        {
-			            flag = false;
+			            first = false;
 			        }
 			        stringBuilder.Append(item);
 			    }
 			    stringBuilder.Append(") VALUES(");
-			    flag = true;
-			    foreach (string item2 in _columnsToSave)
+			    first = true;
+			    foreach (string column in _columnsToSave)
 			    {
-			        if (!flag)
+			        if (!first)
 			        {
 			            stringBuilder.Append(", ");
 			        }
 			        else
 			        {
-			            flag = false;
+			            first = false;
 			        }
-			        object objectValue = RuntimeHelpers.GetObjectValue(row.get_CurrentValue(item2));
-			        if (dictionary.ContainsKey(item2))
+			        object objectValue = RuntimeHelpers.GetObjectValue(row.get_CurrentValue(column));
+			        if (dictionary.ContainsKey(column))
 			        {
-			            objectValue = RuntimeHelpers.GetObjectValue(dictionary[item2].value);
+			            objectValue = RuntimeHelpers.GetObjectValue(dictionary[column].value);
 			        }
 			        if (objectValue == null)
 			        {
@@ -619,16 +619,16 @@ namespace Melriria.WPF.Data.Sql
                     stringBuilder.Append("BEGIN UPDATE ");
                     stringBuilder.Append(_fullName);
                     stringBuilder.Append(" SET ");
-                    bool flag = true;
+                    bool first = true;
                     foreach (string item in _columnsToSave)
                     {
-                        if (!flag)
+                        if (!first)
                         {
                             stringBuilder.Append(", ");
                         }
                         else
                         {
-                            flag = false;
+                            first = false;
                         }
                         stringBuilder.Append(item);
                         stringBuilder.Append("=");
@@ -691,16 +691,16 @@ namespace Melriria.WPF.Data.Sql
 			stringBuilder.Append(" WHERE");
             checked
 			{
-			    bool flag = true;
+			    bool first = true;
 			    foreach (string primaryKeyColumn in _primaryKeyColumns)
 			    {
-			        if (!flag)
+			        if (!first)
 			        {
 			            stringBuilder.Append(" AND ");
 			        }
 			        else
 			        {
-			            flag = false;
+			            first = false;
 			        }
 			        stringBuilder.Append(" [");
 			        stringBuilder.Append(primaryKeyColumn);
@@ -727,7 +727,7 @@ namespace Melriria.WPF.Data.Sql
 		private HashSet<string> MakeList(string value)
 		{
             HashSet<string> result;
-            string[] array = Strings.Split(value, ",");
+            string[] parts = Strings.Split(value, ",");
 			HashSet<string> hashSet = new HashSet<string>(StringComparer.CurrentCultureIgnoreCase);
 			if (CompareString(value, string.Empty, false) == 0)
 			{
@@ -737,7 +737,7 @@ namespace Melriria.WPF.Data.Sql
 			{
                 checked
 				{
-				    foreach (string part in array)
+				    foreach (string part in parts)
 				    {
 				        string name = Strings.Trim(part);
 				        if (!hashSet.Contains(name))
@@ -760,12 +760,12 @@ namespace Melriria.WPF.Data.Sql
 				using SqlCommand sqlCommand = new SqlCommand(sql, sqlConnection);
 				if (batch.Count > 0)
 				{
-					int num = 0;
+					int index = 0;
 					using SqlDataReader sqlDataReader = sqlCommand.ExecuteReader();
 					while (sqlDataReader.Read())
 					{
-						batch[num].set_CurrentValue(_identityColumn, RuntimeHelpers.GetObjectValue(sqlDataReader[0]));
-						num++;
+						batch[index].set_CurrentValue(_identityColumn, RuntimeHelpers.GetObjectValue(sqlDataReader[0]));
+						index++;
 						if (!sqlDataReader.NextResult())
 						{
 							break;
