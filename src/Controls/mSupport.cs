@@ -35,6 +35,22 @@ namespace Melriria.WPF.Controls
 		}
 
 		/// <summary>
+		/// Runs a validation rule's test; a test that throws, such as the conversion of an empty,
+		/// non-numeric or out-of-range entry, fails instead.
+		/// </summary>
+		internal static bool Passes(Func<bool> test)
+		{
+			try
+			{
+				return test();
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
 		/// Builds a binding path: rows and dictionaries are reached through an indexer, so the name
 		/// is wrapped as "[Name]".
 		/// </summary>

@@ -58,15 +58,6 @@ public class DateLessThan : ValidationRule
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
         // An entry that cannot become a date fails validation instead of throwing.
-        bool isValid = false;
-        try
-        {
-            DateTime dateTime = Conversions.ToDate(value);
-            isValid = DateTime.Compare(dateTime, Value) <= 0;
-        }
-        catch (Exception)
-        {
-        }
-        return new ValidationResult(isValid, $"{Title} is greater than {Value}");
+        return new ValidationResult(mSupport.Passes(() => DateTime.Compare(Conversions.ToDate(value), Value) <= 0), $"{Title} is greater than {Value}");
     }
 }

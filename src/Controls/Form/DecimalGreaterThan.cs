@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -56,15 +55,6 @@ public class DecimalGreaterThan : ValidationRule
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
         // An empty or non-numeric entry, or one out of range, fails validation instead of throwing.
-        bool isValid = false;
-        try
-        {
-            decimal num = Conversions.ToDecimal(value);
-            isValid = decimal.Compare(num, Value) >= 0;
-        }
-        catch (Exception)
-        {
-        }
-        return new ValidationResult(isValid, $"{Title} is less than {Value}");
+        return new ValidationResult(mSupport.Passes(() => decimal.Compare(Conversions.ToDecimal(value), Value) >= 0), $"{Title} is less than {Value}");
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -56,15 +55,6 @@ public class DoubleLessThan : ValidationRule
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
         // An empty or non-numeric entry fails validation instead of throwing.
-        bool isValid = false;
-        try
-        {
-            double num = Conversions.ToDouble(value);
-            isValid = num <= Value;
-        }
-        catch (Exception)
-        {
-        }
-        return new ValidationResult(isValid, $"{Title} is greater than {Value}");
+        return new ValidationResult(mSupport.Passes(() => Conversions.ToDouble(value) <= Value), $"{Title} is greater than {Value}");
     }
 }

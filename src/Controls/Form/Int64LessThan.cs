@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -56,15 +55,6 @@ public class Int64LessThan : ValidationRule
     public override ValidationResult Validate(object value, CultureInfo cultureInfo)
     {
         // An empty or non-numeric entry, or one out of range, fails validation instead of throwing.
-        bool isValid = false;
-        try
-        {
-            long num = Conversions.ToLong(value);
-            isValid = num <= Value;
-        }
-        catch (Exception)
-        {
-        }
-        return new ValidationResult(isValid, $"{Title} is greater than {Value}");
+        return new ValidationResult(mSupport.Passes(() => Conversions.ToLong(value) <= Value), $"{Title} is greater than {Value}");
     }
 }

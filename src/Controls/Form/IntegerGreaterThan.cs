@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -57,15 +56,6 @@ public class IntegerGreaterThan : ValidationRule
     {
         // Fractions are rounded before the comparison, so 9.6 becomes 10. An empty or non-numeric
         // entry, or one outside the int range, fails validation.
-        bool isValid = false;
-        try
-        {
-            int num = Conversions.ToInteger(value);
-            isValid = num >= Value;
-        }
-        catch (Exception)
-        {
-        }
-        return new ValidationResult(isValid, $"{Title} is less than {Value}");
+        return new ValidationResult(mSupport.Passes(() => Conversions.ToInteger(value) >= Value), $"{Title} is less than {Value}");
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.Globalization;
 using System.Windows.Controls;
@@ -57,15 +56,6 @@ public class IntegerLessThan : ValidationRule
     {
         // Fractions are rounded before the comparison, so 10.4 becomes 10 and passes a limit of 10.
         // An empty or non-numeric entry, or one outside the int range, fails validation.
-        bool isValid = false;
-        try
-        {
-            int num = Conversions.ToInteger(value);
-            isValid = num <= Value;
-        }
-        catch (Exception)
-        {
-        }
-        return new ValidationResult(isValid, $"{Title} is greater than {Value}");
+        return new ValidationResult(mSupport.Passes(() => Conversions.ToInteger(value) <= Value), $"{Title} is greater than {Value}");
     }
 }

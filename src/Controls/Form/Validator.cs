@@ -58,16 +58,7 @@ namespace Melriria.WPF.Controls.Form
         {
             // An empty or non-numeric entry, or one out of range, fails validation instead of
             // throwing.
-            bool isValid = false;
-            try
-            {
-                long v = Conversions.ToLong(value);
-                isValid = v >= Value;
-            }
-            catch (Exception)
-            {
-            }
-            return new ValidationResult(isValid, $"{Title} is less than {Value}");
+            return new ValidationResult(mSupport.Passes(() => Conversions.ToLong(value) >= Value), $"{Title} is less than {Value}");
         }
     }
 
@@ -118,16 +109,7 @@ namespace Melriria.WPF.Controls.Form
         {
             // An empty or non-numeric entry, or one out of range, fails validation instead of
             // throwing.
-            bool isValid = false;
-            try
-            {
-                long v = Conversions.ToLong(value);
-                isValid = v <= Value;
-            }
-            catch (Exception)
-            {
-            }
-            return new ValidationResult(isValid, $"{Title} is greater than {Value}");
+            return new ValidationResult(mSupport.Passes(() => Conversions.ToLong(value) <= Value), $"{Title} is greater than {Value}");
         }
     }
 
@@ -240,16 +222,7 @@ namespace Melriria.WPF.Controls.Form
         public override ValidationResult Validate(object? value, CultureInfo? cultureInfo)
         {
             // An empty or non-numeric entry fails validation instead of throwing.
-            bool isValid = false;
-            try
-            {
-                float v = Conversions.ToSingle(value);
-                isValid = v >= Value;
-            }
-            catch (Exception)
-            {
-            }
-            return new ValidationResult(isValid, $"{Title} is less than {Value}");
+            return new ValidationResult(mSupport.Passes(() => Conversions.ToSingle(value) >= Value), $"{Title} is less than {Value}");
         }
     }
 
@@ -296,16 +269,7 @@ namespace Melriria.WPF.Controls.Form
         public override ValidationResult Validate(object? value, CultureInfo? cultureInfo)
         {
             // An empty or non-numeric entry fails validation instead of throwing.
-            bool isValid = false;
-            try
-            {
-                float v = Conversions.ToSingle(value);
-                isValid = v <= Value;
-            }
-            catch (Exception)
-            {
-            }
-            return new ValidationResult(isValid, $"{Title} is greater than {Value}");
+            return new ValidationResult(mSupport.Passes(() => Conversions.ToSingle(value) <= Value), $"{Title} is greater than {Value}");
         }
     }
 
